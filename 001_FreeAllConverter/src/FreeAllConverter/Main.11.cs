@@ -1,0 +1,323 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+
+using DVDVideoSoft;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.DialogForms;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.Resources;
+using DVDVideoSoft.RockIdHelper;
+
+namespace FreeAllConverter
+{
+	public sealed partial class Main : DvsMain
+	{
+        #region ContextMenu
+
+        private void BuildProgramMenu()
+        {
+            // The menu is filled only once; later openings find items and skip, so installs after
+            // the first opening do not appear until restart.
+            if (programsMenuItem.DropDownItems.Count != 0)
+                return;
+
+            foreach (Programs.ID id in new List<Programs.ID> { 
+                                            Programs.ID.FreeAVIVideoConverter,
+                                            Programs.ID.FreeVideoToTabletPCConverter,
+                                            Programs.ID.FreeVideoToiPhoneConverter
+                                           })
+            {
+                String strServicePath = null;
+                try
+                {
+                    strServicePath = Programs.GetAppPath(id.ToString());
+                }
+                catch { }
+                
+                // A lookup that throws or finds nothing leaves the path empty, so programs that
+                // are not installed get no menu entry instead of failing the whole menu.
+                if (String.IsNullOrEmpty(strServicePath))
+                    continue;
+                
+                // The install path rides in Tag so the shared OpenInExternalApp handler knows
+                // which program was clicked.
+                programsMenuItem.DropDownItems.Add(
+                    Programs.GetHumanName(id), null, OpenInExternalApp).Tag = strServicePath;
+            }
+        }
+
+		private void MenuOpening (object e, CancelEventArgs o)
+		{
+			EWoltwOgYN.Enabled = (fileList.SelectedItems.Count == 1);
+			// Convert needs exactly one selected file and the other command enabled as well.
+			convertMenuItem.Enabled = (EWoltwOgYN.Enabled && tpilNkk9eW.Enabled);
+			selectAllMenuItem.Enabled = (0 < fileList.Items.Count);
+
+			deleteMenuItem.Enabled = selectAllMenuItem.Enabled;
+			gBGR66anbj.Enabled = selectAllMenuItem.Enabled;
+			audioTrackMenu.Enabled = selectAllMenuItem.Enabled;
+
+			bool bOneSelected = (fileList.SelectedItems.Count == 1);
+			UpdateMenuState(bOneSelected);
+			UpdateSelectionState(bOneSelected);
+
+			BuildProgramMenu();
+		}
+
+		private void ctlMain_SelectAll_Click(object e, System.EventArgs o)
+		{
+	        foreach (ListViewItem lvi in fileList.Items)
+                lvi.Selected = true;
+		}
+
+		private void OnFileListMouseClick(object e, MouseEventArgs o)
+		{
+			// A click that leaves nothing selected selects the last file, so per-file menu items
+			// have a target; an empty list is left alone.
+			if (fileList.SelectedIndices.Count != 0)
+				return;
+
+			if (fileList.Items.Count <= 0)
+				return;
+
+			fileList.SelectedIndices.Add(fileList.Items.Count - 1);
+		}
+
+        #endregion
+
+		private void refreshTimer2_Tick(object e, EventArgs o)
+		{
+			// Stopping first makes the timer a one-shot delay: each Start yields one refresh.
+			refreshTimer2.Stop();
+			RefreshFileList();
+		}
+
+		private void PlayPreviewAudio(object e, EventArgs o)
+		{
+			Log.Debug(Resources2.ResourceIds.OuYRpcCyf7(5202));
+
+			// Assumes a selection exists; with none, SelectedIndices[0] throws.
+			string str = (string)fileList.Items[fileList.SelectedIndices[0]].Tag;
+
+			if (AudioFormat.IsPlayable(str))
+			{
+				// For a playable file the command toggles: if something is already open it stops
+				// it and returns without starting the new file.
+				if (audioPlayer.IsOpen)
+				{
+					audioPlayer.Close();
+					return;
+				}
+
+				audioPlayer.Open(str);
+				if (audioPlayer.IsOpen)
+					audioPlayer.Play(false);
+
+				Log.Debug(Resources2.ResourceIds.OuYRpcCyf7(5268));
+			}
+			else
+			{
+				// Playback is stopped before handing a non-playable file to its associated
+				// program.
+				if (audioPlayer.IsOpen)
+					audioPlayer.Close();
+
+				Process.Start(str);
+			}
+		}
+
+		private void OpenHelpPage(object e, EventArgs o)
+		{
+			Process process = new Process();
+			process.StartInfo.FileName = Programs.GetAppPath(appAsmName);
+
+			// A locally installed helper gets the UI culture name as argument; otherwise the page
+			// is opened on the web.
+			if (File.Exists(process.StartInfo.FileName))
+			{
+				process.StartInfo.Arguments = Thread.CurrentThread.CurrentUICulture.Name;
+				process.Start();
+				return;
+			}
+
+			StringBuilder url = new StringBuilder(DvsUrls.CompanyRootUrl);
+			string localeId = LocaleUtils.GetDvsLocaleId(Thread.CurrentThread.CurrentUICulture.Name, false);
+			// The locale segment is added only when the culture maps to an id, so unsupported
+			// cultures get the default-language page.
+			if (!String.IsNullOrEmpty(localeId))
+				url.AppendFormat(Resources2.ResourceIds.OuYRpcCyf7(5192), localeId);
+
+			url.Append(Programs.GetProgramPageUrlSubstring(Programs.ID.FreeDVDVideoConverter));
+			Process.Start(url.ToString());
+		}
+
+		private void ReportLog(object e, EventArgs o)
+		{
+			Functions.RunLogReport();
+		}
+
+		private void OnIgnoredEvent(object e, EventArgs o)
+		{
+		}
+
+        #region BeforeReadInfo
+
+        private void EditSelectedTags()
+        {
+            IList<ConversionItem> items = GetConversionItems(true);
+
+            // Prefers the converted output when it exists, else the source file; items must hold
+            // at least one entry.
+            string fPath = File.Exists(items[0].OutFilePath) ? items[0].OutFilePath : items[0].InputFilePath;
+            ShowTagsDialog(fPath);
+        }
+
+        private void onCheckAutoTags(string fPath)
+        {
+            int read = 0;
+
+            if (!File.Exists(fPath))
+                return;
+
+            RockIdHelper helper = new RockIdHelper();
+            DictHelper dict = new DictHelper();
+            read = helper.Analyze(fPath, dict);
+
+            HandleAnalysisResult(fPath, read, dict);
+        }
+
+        private void AnalyzeFileThread(Object fPath)
+        {
+            onCheckAutoTags(fPath as String);
+        }
+
+		private void ShowTagsDialog(string fPath)
+        {
+            if (!File.Exists(fPath))
+            {
+                return;
+            }
+
+            // Analysis runs on a worker while ShowModal blocks this thread; the worker closes the
+            // dialog through HandleAnalysisResult.
+            Thread workThread;
+            workThread = new Thread(AnalyzeFileThread);
+            workThread.Start(fPath);
+
+            tagsForm2 = new GettingTagsForm(GetTagsFormAdvanced());
+
+            tagsForm2.ShowModal(Path.GetFileName(fPath));
+		}
+
+        #endregion
+
+        #region AfterReadInfo
+
+        private void HandleAnalysisResult(String fPath, int result, DictHelper data)
+        {
+            // Called from the worker thread, so it marshals itself onto the UI thread before
+            // touching forms.
+            if (InvokeRequired)
+            {
+                Invoke(new FileErrorHandler(HandleAnalysisResult), new object[] { fPath, result, data });
+                return;
+            }
+
+            UpdateTagsForm(fPath, data);
+
+            // Zero means success and needs no message.
+            if (result == 0)
+                return;
+
+            // 1287 gets a "not found" message, 1288 and 1289 show nothing, any other nonzero code
+            // a service error; every nonzero result is logged.
+            if (result == 1287)
+                MessageBox.Show(GetTagsForm(), Strings.TagsNotFoundMessage, Strings.AppTitle);
+            else if (result != 1289 && result != 1288)
+                MessageBox.Show(GetTagsForm(), Strings.TagsServiceErrorMessage, Strings.AppTitle);
+
+            Log.Error(Resources2.ResourceIds.OuYRpcCyf7(5334) + fPath + Resources2.ResourceIds.OuYRpcCyf7(5380) + result);
+        }
+
+        private void UpdateTagsForm(String fPath, DictHelper data)
+        {
+            TagsInfo fi = FindTagsForFile(fPath);
+
+            if (fi != null && data != null)
+            {
+                // While the advanced form is visible, a copy is filled so the item's own tags stay
+                // unchanged.
+                if (GetTagsFormAdvanced().Visible)
+                    fi = new TagsInfo(fi);
+
+                TransferAnalyzedTagsToManual(fPath, data, fi);
+            }
+
+            // Closed even when no tags were found, so the modal dialog always ends.
+            if (tagsForm2 != null)
+                tagsForm2.CloseForm();
+        }
+
+        private TagsInfo FindTagsForFile(String fPath)
+        {
+            foreach (ConversionItem ci in GetConversionItems(true))
+            {
+                if (File.Exists(ci.OutFilePath) && fPath == ci.OutFilePath)
+                    return ci.Info as TagsInfo;
+                else if (File.Exists(ci.InputFilePath) && fPath == ci.InputFilePath)
+                    return ci.Info as TagsInfo;
+            }
+            return null;
+        }
+
+        private ProxyOptions GetProxyOptions()
+        {
+            string strValue = null;
+            int nPort = 0;
+
+            // A nonzero return means no usable proxy; a null address yields proxy options that
+            // count as empty.
+            if (SystemHelper.GetProxySettings(out strValue, out nPort) != 0)
+                strValue = null;
+
+            return new ProxyOptions(strValue);
+        }
+
+        private bool DownloadFile2(string fNameRemote, string fNameLocal, ProxyOptions ops = null)
+        {
+            try
+            {
+                WebClient wc = new WebClient();
+                // ops is dereferenced with no null check, so the default null argument throws and
+                // the method returns false.
+                if (!ops.IsEmpty())
+                {
+                    wc.Proxy = new WebProxy(ops.m_strAddress, ops.m_nPort);
+
+                    NetworkCredential nc = new NetworkCredential("<PROXY_USER>", "<PROXY_PASSWORD>");
+
+                    wc.Proxy.Credentials = nc;
+                }
+
+                wc.DownloadFile(fNameRemote, fNameLocal);
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                // Every failure is logged and reported as false; a partial local file may remain.
+                Log.Error("Download is aborted : " + e.ToString());
+                return false;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Drawing;
+using System.Resources;
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Collections.Generic;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.Resources;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.SubscriptionMgr2;
+
+namespace PremiumMembershipOffer
+{
+    partial class Main
+    {
+        private IContainer components;
+        private PremiumSubscription AttrImage;
+        private Label AKeyMessageLabel;
+        private TextBox KeyField;
+        private Button ActivateButton;
+        private Label UserMessage;
+        private PremiumSubscription SubscriptionImage;
+        private ContextMenuStrip MenuColl;
+        private ToolStripMenuItem BuyMenuItem;
+        private ToolStripMenuItem AboutMenuItem;
+        private ToolStripSeparator MenuSeparator;
+        private ToolStripMenuItem PasteItem;
+
+        private void InitializeComponent()
+        {
+            components = new Container();
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(Main));
+            AKeyMessageLabel = new Label();
+            KeyField = new TextBox();
+            ActivateButton = new Button();
+            UserMessage = new Label();
+            SubscriptionImage = new PremiumSubscription();
+            MenuColl = new ContextMenuStrip(components);
+            BuyMenuItem = new ToolStripMenuItem();
+            AboutMenuItem = new ToolStripMenuItem();
+            MenuSeparator = new ToolStripSeparator();
+            PasteItem = new ToolStripMenuItem();
+            MenuColl.SuspendLayout();
+            SuspendLayout();
+            AKeyMessageLabel.AutoSize = true;
+            AKeyMessageLabel.BackColor = Color.Transparent;
+            AKeyMessageLabel.Font = new Font("LabelFont", 9f, FontStyle.Regular, GraphicsUnit.Point, 204);
+            AKeyMessageLabel.ImeMode = ImeMode.NoControl;
+            AKeyMessageLabel.Location = new Point(17, 285);
+            AKeyMessageLabel.Name = "AKeyMessageLabel";
+            AKeyMessageLabel.Size = new Size(144, 14);
+            AKeyMessageLabel.TabIndex = 33;
+            AKeyMessageLabel.Text = DVDVideoSoft.Resources.CommonData.EnterActivationKey;
+            KeyField.Location = new Point(19, 307);
+            KeyField.Name = "KeyField";
+            KeyField.Size = new Size(401, 20);
+            KeyField.TabIndex = 36;
+            KeyField.TextChanged += new EventHandler(KeyField_TextChanged);
+            KeyField.KeyPress += new KeyPressEventHandler(KeyField_KeyPress);
+            ActivateButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            ActivateButton.Enabled = false;
+            ActivateButton.Font = new Font("ButtonFont", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 204);
+            ActivateButton.Location = new Point(429, 305);
+            ActivateButton.Name = "ActivateButton";
+            ActivateButton.Size = new Size(92, 23);
+            ActivateButton.TabIndex = 37;
+            ActivateButton.Text = "ACTIVATE_BUTTON_TEXT";
+            ActivateButton.UseVisualStyleBackColor = true;
+            ActivateButton.Click += new EventHandler(ActivateButton_Click);
+            UserMessage.BackColor = Color.LightGray;
+            UserMessage.ForeColor = SystemColors.ControlText;
+            UserMessage.ImeMode = ImeMode.NoControl;
+            UserMessage.Location = new Point(0, 271);
+            UserMessage.Name = "UserMessage";
+            UserMessage.Size = new Size(540, 1);
+            UserMessage.TabIndex = 70;
+            SubscriptionImage.BackColor = Color.White;
+            SubscriptionImage.GlobalLocation = new Point(0, 0);
+            SubscriptionImage.Location = new Point(0, 0);
+            SubscriptionImage.Name = "SubscriptionImage";
+            SubscriptionImage.ShowBackground = false;
+            SubscriptionImage.Size = new Size(540, 270);
+            SubscriptionImage.TabIndex = 71;
+            SubscriptionImage.TitleText = "Deactivate Identify and receive bonus rewards!";
+            MenuColl.Items.AddRange(new ToolStripItem[] { BuyMenuItem, AboutMenuItem, MenuSeparator, PasteItem });
+            MenuColl.Name = "MenuColl";
+            MenuColl.Size = new Size(249, 98);
+            BuyMenuItem.Name = "orderToolStripMenuItem";
+            BuyMenuItem.Size = new Size(248, 22);
+            BuyMenuItem.Text = DVDVideoSoft.Resources.CommonData.BuyNow;
+            BuyMenuItem.Click += new EventHandler(BuyMenuItem_Click);
+            AboutMenuItem.Name = "aboutToolStripMenuItem";
+            AboutMenuItem.Size = new Size(248, 22);
+            AboutMenuItem.Text = DVDVideoSoft.Resources.CommonData.GoTo;
+            AboutMenuItem.Click += new EventHandler(AboutMenuItem_Click);
+            MenuSeparator.Name = "toolStripSeparator1";
+            MenuSeparator.Size = new Size(245, 6);
+            PasteItem.Name = "pasteToolStripMenuItem";
+            PasteItem.Size = new Size(248, 22);
+            PasteItem.Text = DVDVideoSoft.Resources.CommonData.ShowSubscriptionRequestCode;
+            PasteItem.Click += new EventHandler(PasteItem_Click);
+            AutoScaleDimensions = new SizeF(6f, 13f);
+            AutoScaleMode = AutoScaleMode.Font;
+            BackColor = Color.White;
+            ClientSize = new Size(541, 347);
+            ContextMenuStrip = MenuColl;
+            Controls.Add(SubscriptionImage);
+            Controls.Add(UserMessage);
+            Controls.Add(ActivateButton);
+            Controls.Add(KeyField);
+            Controls.Add(AKeyMessageLabel);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            Icon = (Icon)resources.GetObject("$this.Icon");
+            MaximizeBox = false;
+            MinimizeBox = false;
+            Name = "SubscriptionOffer.Main";
+            StartPosition = FormStartPosition.CenterScreen;
+            Text = "FORM_TITLE";
+            MenuColl.ResumeLayout(false);
+            ResumeLayout(false);
+            PerformLayout();
+        }
+    }
+}
