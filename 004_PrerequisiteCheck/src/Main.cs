@@ -52,6 +52,12 @@ namespace PrerequisiteCheck
         private Label labelKLite;
         private Label labelKLiteNote;
 
+        public Main()
+        {
+            InitializeComponent();
+            linkLabelCodecPack.Links.Add(0, FREECODECPACKURL.Length, FREECODECPACKURL);
+        }
+
         private void OnAutostartTimerTick(object sender, EventArgs e)
         {
             // The timer is disabled first so that a slow check cannot be re-entered by another

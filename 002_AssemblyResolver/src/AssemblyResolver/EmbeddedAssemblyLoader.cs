@@ -21,7 +21,6 @@ namespace AssemblyResolver
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EmbeddedAssemblyLoader()
         {
-            fEJn5bjt9gUMJe8B2D4(this);
             AppDomain domain = (AppDomain)GetCurrentDomain();
             AddAssemblyResolve(domain, new ResolveEventHandler(OnAssemblyResolve));
         }

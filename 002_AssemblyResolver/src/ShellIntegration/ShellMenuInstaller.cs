@@ -150,7 +150,7 @@ namespace ShellIntegration
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunStartupHook()
         {
-            StartupHelper.gZT3CLyzYvh51();
+            AssemblyResolver.EmbeddedAssemblyLoader.Initialize();
         }
 
 
