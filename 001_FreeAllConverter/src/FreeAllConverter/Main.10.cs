@@ -78,7 +78,7 @@ namespace FreeAllConverter
             if (!String.IsNullOrEmpty(playlistEnabled)
                 && playlistEnabled != Resources2.ResourceIds.GetString(4960)
                 && playlistEnabled != Resources2.ResourceIds.GetString(4974))
-                GetProvider().set(OptionsForm.ITunesInstalled_PN, IsITunesInstalled());
+                GetProvider().set(OptionsForm.ITunesInstalled_PN, CheckItunesInstalled());
             else
                 GetProvider().set(OptionsForm.ITunesInstalled_PN, false);
 
@@ -117,7 +117,7 @@ namespace FreeAllConverter
 
         void OnOutputExtensionChanged(object sender, EventArgs e)
         {
-            GetNameFormatForm().Extension = GetOutputExtension();
+            GetNameFormatForm().Extension = GetPresetExtension();
             GetNameFormatForm().ShowDialog(this);
         }
 
@@ -136,7 +136,7 @@ namespace FreeAllConverter
                 result = GetTagsForm().ShowModal(this, infos);
 
             if (result)
-                ApplyTags(infos);
+                AssignConversionInfos(infos);
         }
 #endregion
 
@@ -147,12 +147,12 @@ namespace FreeAllConverter
             if (fileList.SelectedItems.Count > 0 && AudioFormat.IsPlayable(fileList.SelectedItems[0].Text))
             {
                 if (audioPlayer.IsOpen)
-                    contextMenuItem.Text = StopMenuText;
+                    contextMenuItem.Text = (string)GetStopText();
                 else
-                    contextMenuItem.Text = PlayMenuText;
+                    contextMenuItem.Text = (string)GetPlayText();
             }
             else
-                contextMenuItem.Text = PreviewMenuText;
+                contextMenuItem.Text = (string)GetOpenInExternalPlayerText();
 
             menuSeparator.Visible = visible;
         }
@@ -177,12 +177,12 @@ namespace FreeAllConverter
             // With no tracks the menu is hidden and left empty.
             if (set.Tracks.Count == 0)
             {
-                audioTrackMenu.Text = NoAudioTracksMenuText;
+                audioTrackMenu.Text = (string)GetNoAudioStreamsText();
                 audioTrackMenu.Visible = false;
                 return;
             }
 
-            audioTrackMenu.Text = AudioTracksMenuText;
+            audioTrackMenu.Text = (string)GetAudioStreamsText();
             audioTrackMenu.Visible = true;
 
             //build menu of audio tracks
@@ -221,7 +221,7 @@ namespace FreeAllConverter
             int catIndex = categoryComboBox.SelectedIndex;
             int index = presetCombo.SelectedIndex;
 
-            props.set(dlg.Capability_PN, GetTabFx().GetCapability());
+            props.set(dlg.Capability_PN, InitializeConverter().GetCapability());
 
             if (!(appExtender is DummyExtender) && !props.containsKey(dlg.AppExtender_PN))
                 props.set(dlg.AppExtender_PN, appExtender);

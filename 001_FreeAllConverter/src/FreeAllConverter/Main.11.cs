@@ -55,18 +55,18 @@ namespace FreeAllConverter
 
 		private void MenuOpening (object e, CancelEventArgs o)
 		{
-			EWoltwOgYN.Enabled = (fileList.SelectedItems.Count == 1);
+			openFolderMenuItem.Enabled = (fileList.SelectedItems.Count == 1);
 			// Convert needs exactly one selected file and the other command enabled as well.
-			convertMenuItem.Enabled = (EWoltwOgYN.Enabled && tpilNkk9eW.Enabled);
+			convertMenuItem.Enabled = (openFolderMenuItem.Enabled && autoTagButton.Enabled);
 			selectAllMenuItem.Enabled = (0 < fileList.Items.Count);
 
 			deleteMenuItem.Enabled = selectAllMenuItem.Enabled;
-			gBGR66anbj.Enabled = selectAllMenuItem.Enabled;
+			updateMenuItem.Enabled = selectAllMenuItem.Enabled;
 			audioTrackMenu.Enabled = selectAllMenuItem.Enabled;
 
 			bool bOneSelected = (fileList.SelectedItems.Count == 1);
 			UpdateMenuState(bOneSelected);
-			UpdateSelectionState(bOneSelected);
+			BuildAutoFillMenu(bOneSelected);
 
 			BuildProgramMenu();
 		}
@@ -96,7 +96,7 @@ namespace FreeAllConverter
 		{
 			// Stopping first makes the timer a one-shot delay: each Start yields one refresh.
 			refreshTimer2.Stop();
-			RefreshFileList();
+			RefreshItems();
 		}
 
 		private void PlayPreviewAudio(object e, EventArgs o)
@@ -257,7 +257,7 @@ namespace FreeAllConverter
                 if (GetTagsFormAdvanced().Visible)
                     fi = new TagsInfo(fi);
 
-                TransferAnalyzedTagsToManual(fPath, data, fi);
+                ApplyRockIdTags(fPath, data, fi);
             }
 
             // Closed even when no tags were found, so the modal dialog always ends.

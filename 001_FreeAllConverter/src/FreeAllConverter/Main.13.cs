@@ -3,12 +3,12 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using AlnoZa.AppFx;
-using AlnoZa.Controls;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.Controls;
 namespace FreeAllConverter
 {
 
-	public sealed partial class Main : BrareniaMain
+	public sealed partial class Main : DvsMain
 	{
 		#region Windows Form Designer generated code
 
@@ -113,7 +113,7 @@ namespace FreeAllConverter
 			resources.ApplyResources(separator2, Resources2.ResourceIds.GetString(6050));
 			actionMenuItem.Name = Resources2.ResourceIds.GetString(6092);
 			resources.ApplyResources(actionMenuItem, Resources2.ResourceIds.GetString(6130));
-			actionMenuItem.Click += new EventHandler(OnActionMenuItemClick);
+			actionMenuItem.Click += new EventHandler(ctlMain_SelectAll_Click);
 			updateMenuItem.Name = Resources2.ResourceIds.GetString(6168);
 			resources.ApplyResources(updateMenuItem, Resources2.ResourceIds.GetString(6200));
 			updateMenuItem.Click += new EventHandler(UpdateItemList);
@@ -172,13 +172,13 @@ namespace FreeAllConverter
 			extraButton.Name = Resources2.ResourceIds.GetString(7898);
 			toolTip.SetToolTip(extraButton, resources.GetString(Resources2.ResourceIds.GetString(7926)));
 			extraButton.UseVisualStyleBackColor = true;
-			extraButton.Click += new EventHandler(OnExtraButtonClick);
+			extraButton.Click += new EventHandler(OpenOutputFolder);
 			resources.ApplyResources(browseOutputButton, Resources2.ResourceIds.GetString(7970));
 			browseOutputButton.Name = Resources2.ResourceIds.GetString(7998);
 			toolTip.SetToolTip(browseOutputButton, resources.GetString(Resources2.ResourceIds.GetString(8026)));
 			browseOutputButton.UseVisualStyleBackColor = true;
-			browseOutputButton.Click += new EventHandler(OnBrowseOutputClick);
-			refreshTimer2.Tick += new EventHandler(OnRefreshTimer2Tick);
+			browseOutputButton.Click += new EventHandler(BrowseOutputFolder);
+			refreshTimer2.Tick += new EventHandler(refreshTimer2_Tick);
 			topLine.BackColor = SystemColors.ControlDarkDark;
 			resources.ApplyResources(topLine, Resources2.ResourceIds.GetString(8070));
 			topLine.Name = Resources2.ResourceIds.GetString(8100);
@@ -207,7 +207,7 @@ namespace FreeAllConverter
 			resources.ApplyResources(actionButton, Resources2.ResourceIds.GetString(8390));
 			actionButton.Name = Resources2.ResourceIds.GetString(8414);
 			actionButton.UseVisualStyleBackColor = true;
-			actionButton.Click += new EventHandler(OnActionButtonClick);
+			actionButton.Click += new EventHandler(OnShowPreferences);
 			fileList.AllowDrop = true;
 			fileList.Columns.AddRange(new ColumnHeader[2]
 			{
@@ -285,10 +285,10 @@ namespace FreeAllConverter
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = false;
 			Name = Resources2.ResourceIds.GetString(9016);
-			Activated += new EventHandler(MainActivated);
-			Load += new EventHandler(MainLoad);
-			Shown += new EventHandler(MainShown);
-			HelpRequested += new HelpEventHandler(MainHelpRequested);
+			Activated += new EventHandler(StartQueuedProcessing);
+			Load += new EventHandler(ApplyThemeOnLoad);
+			Shown += new EventHandler(OnLoad);
+			HelpRequested += new HelpEventHandler(HandleHelpRequested);
 			fileListMenu.ResumeLayout(false);
 			ResumeLayout(false);
 			PerformLayout();

@@ -87,7 +87,7 @@ namespace FreeAllConverter
                     return;
                 }
 
-                SetVisible(main.EEglnXTAye, false);
+                SetVisible(main.captionLabel, false);
                 SetVisible(main.categoryComboBox, false);
 
                 // The width is computed while the picker still sits at its own X, so it must run

@@ -4,19 +4,19 @@ using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
 using System.Diagnostics;
-using AlnoZa.AppFx;
-using AlnoZa.AppFxApi;
-using AlnoZa.AVConverter;
-using AlnoZa.Controls;
-using AlnoZa.DialogForms;
-using AlnoZa.PresetEditor;
-using AlnoZa.TagAdapter;
-using AlnoZa.Utils;
-using AlnoZa.VideoFileToIPOD_EXTERN;
+using DVDVideoSoft.AppFx;
+using DVDVideoSoft.AppFxApi;
+using DVDVideoSoft.AVConverter;
+using DVDVideoSoft.Controls;
+using DVDVideoSoft.DialogForms;
+using DVDVideoSoft.PresetEditor;
+using TagAdapter;
+using DVDVideoSoft.Utils;
+using DVDVideoSoft.VideoFileToIPOD_EXTERN;
 
 namespace FreeAllConverter
 {
-  public sealed partial class Main : BrareniaMain  
+  public sealed partial class Main : DvsMain  
   {
     private void OnLoad(object sender, EventArgs e)
     {
@@ -37,7 +37,7 @@ namespace FreeAllConverter
         {
           var itemName = itemList[i];
 
-          foreach (var item in itemsContextMenu.Items)
+          foreach (var item in fileListMenu.Items)
           {
             if (((ToolStripItem) item).Name == itemName)
             {
@@ -99,7 +99,7 @@ namespace FreeAllConverter
       {
         fileList.Items[fileList.Items.Count - 1].Checked = true;
       }
-      fileDropZone.Show();
+      fileDropZone.ApplyColumnLayout();
 
       // Conversion starts at once only when startup mode is on and "-start" was given.
       if (GetProvider().get<bool>(Defs.PN.StartupProcessingMode.ToString(), false) & processDelayedCommand)
@@ -115,7 +115,7 @@ namespace FreeAllConverter
         Log.Trace("OnClosing");
       }
       appExtender.DoAction(Defs.ACT.SaveState, null, null, null, null);
-      SaveUiState();
+      CheckOutputFolder();
       foreach (ListViewItem t in fileList.Items)
       {
         var task = t.Tag as ConversionItem;
@@ -132,7 +132,7 @@ namespace FreeAllConverter
 
     private void HandleHelpRequested(object sender, HelpEventArgs hlpevent)
     {
-      OnHelpRequested();
+      OpenHelpPage(sender, hlpevent);
     }
 
     private IList<Control> GetRelocatableControls()
@@ -158,7 +158,7 @@ namespace FreeAllConverter
       {
         relocatedControlsCache = new List<Control>();
         relocatedControlsCache.Add(outputFolderBox);
-        relocatedControlsCache.Add(statusLabel);
+        relocatedControlsCache.Add(outputFolderLabel);
 
         if (appExtender != null)
         {
@@ -238,14 +238,14 @@ namespace FreeAllConverter
     private FormProgress CreateProgressForm()
     {
       // Created lazily and registered for localization only once.
-      if (Tjfar45qIW == null)
+      if (_formProgress == null)
       {
-        Tjfar45qIW = new FormProgress(new FormProgress.StopProgressHandler(CancelConversion), this, Log);
-        Tjfar45qIW.ShowProgressInCaption = false;
-        Tjfar45qIW.Icon = this.Icon;
-        locMgr.Add(Tjfar45qIW);
+        _formProgress = new FormProgress(new FormProgress.StopProgressHandler(CancelConversion), this, Log);
+        _formProgress.ShowProgressInCaption = false;
+        _formProgress.Icon = this.Icon;
+        locMgr.Add(_formProgress);
       }
-      return Tjfar45qIW;
+      return _formProgress;
     }
 
     private EGpuTranscoder GetTranscoderType()
@@ -299,7 +299,7 @@ namespace FreeAllConverter
         optionsForm.CultureChanged += new VoidStringDelegate(FinishCultureChange);
         optionsForm.AppThemeChanged += new VoidStringDelegate(LoadTheme);
         optionsForm.CheckUpdatesClicked += new EventHandler<EventArgs>(OnCheckForUpdatesClick);
-        BrareniaMain.Log.Trace("creating OptionsForm instance");
+        DvsMain.Log.Trace("creating OptionsForm instance");
         appExtender.DoAction(Defs.ACT.ModifyOptionsForm, optionsForm, null, null, null);
         locMgr.Add(optionsForm);
       }

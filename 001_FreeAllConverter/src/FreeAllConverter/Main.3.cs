@@ -85,7 +85,7 @@ namespace FreeAllConverter
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return presetCombo.Tag==null ? null : (presetCombo.Tag as CustomListItem<CustomListItemRow>).Object as Preset;
+                return presetCombo.SelectedItem==null ? null : (presetCombo.SelectedItem as CustomListItem<CustomListItemRow>).Object as Preset;
             }
         }
 
@@ -99,7 +99,7 @@ namespace FreeAllConverter
             if (SelectedPreset == null)
                 return 0;
             IList<double> durations = new List<double>();
-            foreach (ConversionInfo x in GetConfiguration(false))
+            foreach (ConversionInfo x in GetConversionInfos(false))
                 durations.Add(x.Duration);
             // The estimated size is converted from bytes to kilobytes; for example, 2,097,152
             // becomes 2048.
@@ -174,12 +174,12 @@ namespace FreeAllConverter
                 return;
             }
 
-            DVDVideoSoft.VideoFileToIPOD_EXTERN.EGpuTranscoder value = (DVDVideoSoft.VideoFileToIPOD_EXTERN.EGpuTranscoder)Conv.GetProperty(3);
+            DVDVideoSoft.VideoFileToIPOD_EXTERN.EGpuTranscoder value = (DVDVideoSoft.VideoFileToIPOD_EXTERN.EGpuTranscoder)InitializeConverter().GetProperty(3);
             DvsMain.Log.Debug("OnConvertError :" + value);
             // A transcoder value of zero means no GPU acceleration, and the progress form is given
             // 0 in that case.
             bool flag = (int) value != 0;
-            ProgressForm.SetProperty(FormProgress.PropId.AccelerationPropId, flag ? (int) value : 0);
+            CreateProgressForm().SetProperty(FormProgress.PropId.AccelerationPropId, flag ? (int) value : 0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -194,7 +194,7 @@ namespace FreeAllConverter
             ConversionItem ci = sender as ConversionItem;
             ConversionInfo inf = ci.Info as ConversionInfo;
 
-            if (TagsWriter != null)
+            if (GetMediaTagsWriter() != null)
             {
                 mediaTagsWriter.SetTempPath(getOutputFolder());
                 mediaTagsWriter.Write(ci.OutFilePath, inf);

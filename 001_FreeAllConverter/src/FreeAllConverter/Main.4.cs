@@ -38,7 +38,7 @@ namespace FreeAllConverter
 
 			// The converter is closed and the item index reset before any branch, so cancel and
 			// completion both leave the same idle state.
-			GetConverter().Close();
+			InitializeConverter().Close();
 			this.currentItemIndex = 0;
 			this.progressDialog.RemoveLastProcessString();
 			this.Text = getAppTitleWithVersion();
@@ -48,7 +48,7 @@ namespace FreeAllConverter
 			// clears the progress dialog and skips the offer screen.
 			if (e.Cancelled)
 			{
-				GetProgressDialog().HideAndClear();
+				CreateProgressForm().HideAndClear();
 				m_bShowOfferScreen = false;
 				return;
 			}
@@ -59,7 +59,7 @@ namespace FreeAllConverter
 			Functions.FinishSound finishSound;
 
 			// Only non-null entries count as errors, so null slots in ErrorInfos are ignored.
-			foreach (BasicErrorInfo err in GetConverter().ErrorInfos)
+			foreach (BasicErrorInfo err in InitializeConverter().ErrorInfos)
 			{
 				if (err != null)
 					errorsCount++;
@@ -89,7 +89,7 @@ namespace FreeAllConverter
 
 			// Runs after the result sound and before PostConvert; the point passes the selected
 			// preset's frame size (width, height) together with the error count.
-			this.appExtender.DoAction(ACT.OnAllItemsComplete, this, new Point(SelectedPreset().VideoWidth, SelectedPreset().VideoHeight), errorsCount, null);
+			this.appExtender.DoAction(ACT.OnAllItemsComplete, this, new Point(SelectedPreset.VideoWidth, SelectedPreset.VideoHeight), errorsCount, null);
 
 			if (Log.IsTraceEnabled)
 				Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(1452));
@@ -109,7 +109,7 @@ namespace FreeAllConverter
 			// A PostConvert handler that returns true suppresses the shutdown prompt.
 			if (GetProvider().get<bool>(PN.ShutDown.ToString()) && !postConvertHandled)
 			{
-				GetProgressDialog().HideAndClear();
+				CreateProgressForm().HideAndClear();
 				Log.Debug(Resources2.ResourceIds.OuYRpcCyf7(1512));
 
 				ShutDownWarningForm warningForm = new ShutDownWarningForm(this);
@@ -126,23 +126,23 @@ namespace FreeAllConverter
 
 			if (errorsCount == 0)
 			{
-				GetProgressDialog().AddProcessString(new ProcessingString(ProcessingString.StringKind.Success), false);
+				CreateProgressForm().AddProcessString(new ProcessingString(ProcessingString.StringKind.Success), false);
 			}
 			else if (errorsCount < this.fileList.Items.Count - 1)
 			{
-				GetProgressDialog().AddProcessString(GetPartialSuccessText(), FormProgress.CommonIcons.Info, GetProgressDialog().GetColor(ProgressColorKind.Current));
+				CreateProgressForm().AddProcessString(GetPartialSuccessText(), FormProgress.CommonIcons.Info, CreateProgressForm().GetColor(ProgressColorKind.Current));
 			}
 			else
 			{
-				GetProgressDialog().AddProcessString(GetFailureText(), FormProgress.CommonIcons.Error, GetProgressDialog().GetColor(ProgressColorKind.Error));
+				CreateProgressForm().AddProcessString(GetFailureText(), FormProgress.CommonIcons.Error, CreateProgressForm().GetColor(ProgressColorKind.Error));
 			}
 
-			GetProgressDialog().DisplayMode = ProgressDisplayMode.Completed;
+			CreateProgressForm().DisplayMode = ProgressDisplayMode.Completed;
 
 			if (GetProvider().get<bool>(PN.StartupProcessingMode.ToString(), false)
 				&& GetProvider().get<bool>(PN.ExitAfterStartupProcessing.ToString(), false))
 			{
-				GetProgressDialog().HideAndClear();
+				CreateProgressForm().HideAndClear();
 				if (Log.IsTraceEnabled)
 					Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(1610));
 				SetProgressValue(0);
@@ -282,15 +282,15 @@ namespace FreeAllConverter
 			#region Prohibiting of TagEditing
 			if (!FormattingFunctions.IsTrueValue(this.propman[DvsMain.App_TagsEditingEnabled_EN]))
 			{
-				this.tpilNkk9eW.Visible = false;
+				this.autoTagButton.Visible = false;
 			}
 			#endregion
 
-			this.NnWlLDNkee.Filter = getInputFileFilter();
+			this.addFilesDialog.Filter = getInputFileFilter();
 			// Falls back to all video formats when no input filter is configured.
-			if (string.IsNullOrEmpty(this.NnWlLDNkee.Filter))
+			if (string.IsNullOrEmpty(this.addFilesDialog.Filter))
 			{
-				this.NnWlLDNkee.Filter = VideoDefs.AllVideoFormatsFileDialogFilter;
+				this.addFilesDialog.Filter = VideoDefs.AllVideoFormatsFileDialogFilter;
 			}
 
 			this.programsMenuItem.Visible = appId == Programs.ID.Free3GPVideoConverter;

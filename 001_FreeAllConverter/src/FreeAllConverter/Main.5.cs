@@ -52,12 +52,12 @@ namespace FreeAllConverter
 
 			// The labels are hidden only when a loaded theme sets the property to a false value.
 			// An unset property or no theme keeps them visible.
-			statusLabel2.Visible = string.IsNullOrEmpty(showLabels) || !FormattingFunctions.IsFalseValue(showLabels);
-			infoLabel.Visible = statusLabel2.Visible;
+			topLine.Visible = string.IsNullOrEmpty(showLabels) || !FormattingFunctions.IsFalseValue(showLabels);
+			bottomLine.Visible = topLine.Visible;
 
 			if (borderless)
 			{
-				fileDropZone.Refresh();
+				fileDropZone.ApplyColumnLayout();
 			}
 		}
 
@@ -161,13 +161,13 @@ namespace FreeAllConverter
 
 		private void UpdateButtons()
 		{
-			startButton.Enabled = fileList.SelectedIndices.Count > 0;
+			updateButton.Enabled = fileList.SelectedIndices.Count > 0;
 
 			// With DummyExtender, convertButton follows startButton. Otherwise the extender
 			// decides the button states.
 			if (appExtender is DummyExtender)
 			{
-				convertButton.Enabled = startButton.Enabled;
+				convertButton.Enabled = updateButton.Enabled;
 			}
 			else
 			{
@@ -176,10 +176,10 @@ namespace FreeAllConverter
 					Log.Trace("Button states changed.");
 				}
 
-				appExtender.DoAction(Defs.ACT.CheckButtonsState, this, SelectedPreset(), null, null);
+				appExtender.DoAction(Defs.ACT.CheckButtonsState, this, SelectedPreset, null, null);
 			}
 
-			browseButton.Enabled = fileList.Items.Count > 0;
+			autoTagButton.Enabled = fileList.Items.Count > 0;
 
 			clearListButton.Enabled = fileList.Items.Count > 1 && fileList.SelectedItems.Count == 1;
 			addFilesButton.Enabled = clearListButton.Enabled;
@@ -215,8 +215,8 @@ namespace FreeAllConverter
 			// cancelled dialog.
 			if (fileNames == null)
 			{
-				result = openFileDialog.ShowDialog();
-				fileNames = openFileDialog.FileNames;
+				result = addFilesDialog.ShowDialog();
+				fileNames = addFilesDialog.FileNames;
 			}
 			else
 			{

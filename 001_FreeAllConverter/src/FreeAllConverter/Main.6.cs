@@ -73,12 +73,12 @@ namespace FreeAllConverter
 
 			this.Text = getAppTitleWithVersion();
 
-			WrapListItemText();
+			UpdateTotalDuration();
 
 			if (fileDropZone.Initialized)
 			{
 				// A single "*" category means presets are not grouped.
-				fileDropZone.SingleCategory = Presets.Categories.Count == 1 && Presets.Categories[0] == "*";
+				fileDropZone.ArrangeControls(Presets.Categories.Count == 1 && Presets.Categories[0] == "*");
 			}
 
 			CreateProgressForm().SetCaptionBase(getAppTitle(), true);
@@ -95,7 +95,7 @@ namespace FreeAllConverter
 
 			if (fileDropZone.Initialized)
 			{
-				fileDropZone.Borderless = themeLoader.IsBorderless;
+				fileDropZone.AdjustControlPositions(themeLoader.IsBorderless);
 				fileDropZone.AdjustOnDpiChange();
 			}
 
@@ -250,7 +250,7 @@ namespace FreeAllConverter
 
 		private bool IsCurrentCategory()
 		{
-			return SelectedPreset().Category == "Audio Files";
+			return SelectedPreset.Category == "Audio Files";
 		}
 
 		private void UpdateAccelerateEncoding()
@@ -271,9 +271,9 @@ namespace FreeAllConverter
 				Log.Debug("Called");
 			}
 
-			Preset cp = SelectedPreset();
+			Preset cp = SelectedPreset;
 			// Only the preset extension is compared, with case and leading dot ignored.
-			bool bFormatMp3 = SelectedPreset().Extension.ToLower().TrimStart('.') == AudioFormat.GetFormatExt(VideoFileToIPOD_EXTERN.EAudioCodecType.DVS_AUDIO_FORMAT_MP3).TrimStart('.');
+			bool bFormatMp3 = SelectedPreset.Extension.ToLower().TrimStart('.') == AudioFormat.GetFormatExt(DVDVideoSoft.VideoFileToIPOD_EXTERN.EAudioCodecType.DVS_AUDIO_FORMAT_MP3).TrimStart('.');
 			bool bCreateiTunesPlaylistEnabled = false;
 			try
 			{
@@ -290,7 +290,7 @@ namespace FreeAllConverter
 			// A playlist is made only when iTunes is installed, both settings are on and the
 			// output is MP3.
 			bCreateiTunesPlaylistEnabled &= bCreateiTunesPlaylist_PN;
-			bCreateiTunesPlaylistEnabled &= bFormatMp3 || SelectedPreset().Extension.ToLower() == ".mp3";
+			bCreateiTunesPlaylistEnabled &= bFormatMp3 || SelectedPreset.Extension.ToLower() == ".mp3";
 
 			progressDialog = CreateProgressForm();
 			progressDialog.SetProgress(1);
@@ -396,7 +396,7 @@ namespace FreeAllConverter
 		private IList<ConversionItem> GetConversionItems(bool isSelected)
 		{
 			List<ConversionItem> items = new List<ConversionItem>();
-			Preset cur = SelectedPreset();
+			Preset cur = SelectedPreset;
 			List<string> addedNames = new List<string>();
 
 			if (!isSelected)

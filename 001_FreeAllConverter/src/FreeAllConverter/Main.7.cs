@@ -182,7 +182,7 @@ namespace FreeAllConverter
             appExtender.DoAction(Defs.ACT.AddItem, this, item.Tag, null, null);
             // Listeners get the new item, then a fresh output size estimate for the selected
             // preset.
-            appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset(), GetConversionInfos(false));
+            appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset, GetConversionInfos(false));
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace FreeAllConverter
         /// </summary>
         private string GetPresetExtension()
         {
-            Preset preset = SelectedPreset();
+            Preset preset = SelectedPreset;
 
             if (preset != null)
                 return preset.Extension;
@@ -302,7 +302,7 @@ namespace FreeAllConverter
 				if (estimatedDuration >= 0)
 					durations.Add(estimatedDuration);
             }
-			ulong estimatedFileSize = (ulong)FileUtils.GetEstimatedSize(durations, SelectedPreset().AudioBitrate, SelectedPreset().VideoBitrate);
+			ulong estimatedFileSize = (ulong)FileUtils.GetEstimatedSize(durations, SelectedPreset.AudioBitrate, SelectedPreset.VideoBitrate);
 
             return FileUtils.GetFreeSpaceOnDriveEx(getOutputFolder()) > estimatedFileSize;
         }

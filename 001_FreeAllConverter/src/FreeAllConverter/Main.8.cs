@@ -16,6 +16,7 @@ using DVDVideoSoft.Presets;
 using DVDVideoSoft.Resources;
 using DVDVideoSoft.Utils;
 using Defs = DVDVideoSoft.AppFxApi.Defs;
+using FreeAllConverter.Properties;
 
 namespace FreeAllConverter
 {
@@ -57,9 +58,9 @@ namespace FreeAllConverter
 
 			// Items are built before the extension action so it can inspect them; they are rebuilt
 			// afterwards because the action may have changed settings or the list.
-			conversionItems = CreateConversionItems(false);
+			conversionItems = GetConversionItems(false);
 
-			var action = appExtender.DoAction(Defs.ACT.OnMainAction, this, SelectedPreset(), conversionItems, null);
+			var action = appExtender.DoAction(Defs.ACT.OnMainAction, this, SelectedPreset, conversionItems, null);
 
 			// A true result means the extension handled the run itself, so local conversion is
 			// skipped.
@@ -72,15 +73,15 @@ namespace FreeAllConverter
 				return;
 			}
 
-			conversionItems = CreateConversionItems(false);
+			conversionItems = GetConversionItems(false);
 
-			if (!CanStartConversion())
+			if (!HasEnoughSpace())
 			{
 				MessageBoxEx.Show(this, Resources.FRM_WRN_EXP, Resources.FRM_WRN);
 				return;
 			}
 
-			GetSettings().GetProperty(2);
+			InitializeConverter().GetProperty(2);
 
 			var logger = new StringBuilder();
 
@@ -121,17 +122,13 @@ namespace FreeAllConverter
 
 			// Paired items count as one job each, so four paired items show as two in progress
 			// mode, which selects Single for two items total.
-			var itemCount = UsesPairedItems() ? conversionItems.Count / 2 : conversionItems.Count;
+			var itemCount = AppExtenderNeeded() ? conversionItems.Count / 2 : conversionItems.Count;
 
-			GetProgressManager().DisplayMode = itemCount > 1 ? ProgressDisplayMode.Multiple : ProgressDisplayMode.Single;
+			CreateProgressForm().DisplayMode = itemCount > 1 ? ProgressDisplayMode.Multiple : ProgressDisplayMode.Single;
 
-			StartJobs(conversionItems);
+			ConvertItems(conversionItems);
 
-			GetProgressManager().ShowProgressForm(getOutputFolder(), false);
-
-			// The list belongs to the started jobs now; the field is cleared so the next run
-			// builds a fresh one.
-			conversionItems = null;
+			CreateProgressForm().ShowProgressForm(getOutputFolder(), false);
 		}
 
 		/// <summary>
@@ -139,7 +136,7 @@ namespace FreeAllConverter
 		/// </summary>
 		private void ClearState(object e, EventArgs o)
 		{
-			ResetItems(null);
+			AddFiles(null);
 		}
 
 		/// <summary>
@@ -203,7 +200,7 @@ namespace FreeAllConverter
 			fileList.EndUpdate();
 			fileList.Focus();
 
-			fileDropZone.UpdateVisibility();
+			fileDropZone.ApplyColumnLayout();
 
 			UpdateControls();
 
@@ -212,7 +209,7 @@ namespace FreeAllConverter
 				Log.Trace(Resources2.ResourceIds.GetString(4388));
 			}
 
-			appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset(), IsFileEnabled(false));
+			appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset, GetConversionInfos(false));
 		}
 
 		/// <summary>
@@ -256,7 +253,7 @@ namespace FreeAllConverter
 		/// </summary>
 		private void OnAudioTrackMenuOpening(object e, EventArgs o)
 		{
-			var item = GetSelectedConversionItem();
+			var item = GetSingleSelectedItem();
 
 			if (item == null)
 			{
@@ -313,11 +310,11 @@ namespace FreeAllConverter
 
 			fileList.Items.Clear();
 
-			fileDropZone.UpdateVisibility();
+			fileDropZone.ApplyColumnLayout();
 
 			UpdateControls();
 
-			appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset(), IsFileEnabled(false));
+			appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset, GetConversionInfos(false));
 		}
 
 		/// <summary>

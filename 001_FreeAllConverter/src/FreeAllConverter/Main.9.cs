@@ -27,7 +27,7 @@ namespace FreeAllConverter
 				{
 					continue;
 				}
-				stringBuilder.AppendFormat(StringPool.StringIndex.OuYRpcCyf7(4450), fileList.Items[index].Name);
+				stringBuilder.AppendFormat(Resources2.ResourceIds.OuYRpcCyf7(4450), fileList.Items[index].Name);
 			}
 			StreamWriter writer = new StreamWriter(saveDialog.FileName);
 			writer.Write(stringBuilder.ToString());
@@ -53,16 +53,16 @@ namespace FreeAllConverter
 				}
 				catch (FileAdditionException ex)
 				{
-					stringBuilder.AppendFormat(StringPool.StringIndex.OuYRpcCyf7(4464), Path.GetFileName(text));
+					stringBuilder.AppendFormat(Resources2.ResourceIds.OuYRpcCyf7(4464), Path.GetFileName(text));
 					// A duplicate adds an extra note after its file name. Any other failure still
 					// lists the name, but the reason goes only to the log.
 					if (ex.ErrorCode == FileAdditionException.EErrorCode.kFileAlreadyExists)
 					{
-						stringBuilder.Append(StringPool.StringIndex.OuYRpcCyf7(4476));
+						stringBuilder.Append(Resources2.ResourceIds.OuYRpcCyf7(4476));
 					}
 					else if (DvsMain.Log.IsErrorEnabled)
 					{
-						DvsMain.Log.Error(string.Concat(StringPool.StringIndex.OuYRpcCyf7(4526), ex.Message));
+						DvsMain.Log.Error(string.Concat(Resources2.ResourceIds.OuYRpcCyf7(4526), ex.Message));
 					}
 				}
 				text = textReader.ReadLine();
@@ -74,7 +74,7 @@ namespace FreeAllConverter
 			{
 				return;
 			}
-			ShowMessageBox(string.Concat(MyResManager.GetResString("mbImportListHeader"), StringPool.StringIndex.OuYRpcCyf7(4576), stringBuilder.ToString()), MyResManager.GetResString("cNotification"));
+			ShowMessageWithCaption(string.Concat(MyResManager.GetResString("mbImportListHeader"), Resources2.ResourceIds.OuYRpcCyf7(4576), stringBuilder.ToString()), MyResManager.GetResString("cNotification"));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -115,7 +115,7 @@ namespace FreeAllConverter
 			{
 				if (DvsMain.Log.IsErrorEnabled)
 				{
-					DvsMain.Log.Error(string.Concat(StringPool.StringIndex.OuYRpcCyf7(4666), ex.Message, StringPool.StringIndex.OuYRpcCyf7(4778)));
+					DvsMain.Log.Error(string.Concat(Resources2.ResourceIds.OuYRpcCyf7(4666), ex.Message, Resources2.ResourceIds.OuYRpcCyf7(4778)));
 				}
 				outputFolderBox.Text = savedFolder;
 				return false;
@@ -125,9 +125,9 @@ namespace FreeAllConverter
 			{
 				outputFolderBox.Text = savedFolder;
 			}
-			if (!outputFolderBox.Text.EndsWith(StringPool.StringIndex.OuYRpcCyf7(4784)))
+			if (!outputFolderBox.Text.EndsWith(Resources2.ResourceIds.OuYRpcCyf7(4784)))
 			{
-				outputFolderBox.Text = string.Concat(outputFolderBox.Text, StringPool.StringIndex.OuYRpcCyf7(4790));
+				outputFolderBox.Text = string.Concat(outputFolderBox.Text, Resources2.ResourceIds.OuYRpcCyf7(4790));
 			}
 			string alternateFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 			// On success the folder is stored in both the registry and the provider. On failure,
@@ -160,21 +160,21 @@ namespace FreeAllConverter
 		{
 			if (DvsMain.Log.IsTraceEnabled)
 			{
-				DvsMain.Log.Trace(StringPool.StringIndex.OuYRpcCyf7(4796));
+				DvsMain.Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(4796));
 			}
 			this.appExtender.DoAction(Defs.ACT.CheckButtonsState, null, null, null, null);
-			this.appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset(), GetConversionInfos(false));
+			this.appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset, GetConversionInfos(false));
 			GetNameFormatForm().Extension = GetPresetExtension();
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void OnPresetChanged(object sender, EventArgs e)
 		{
-			appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset(), GetConversionInfos(false));
+			appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset, GetConversionInfos(false));
 			appExtender.DoAction(
 				Defs.ACT.OnPresetChanged,
 				this,
-				SelectedPreset(),
+				SelectedPreset,
 				null,
 				null
 			);
@@ -183,11 +183,11 @@ namespace FreeAllConverter
 			GetProvider().set(Defs.PN.LastPresetIndex.ToString(), (object)(sender as ComboBox).SelectedIndex);
 			// The settings and size are updated even with no preset selected. Only the description
 			// needs one.
-			if (SelectedPreset() == null)
+			if (SelectedPreset == null)
 			{
 				return;
 			}
-			presetDescriptionBox.Text = string.Concat(SelectedPreset().Name, "        ", SelectedPreset().Description);
+			presetDescriptionBox.Text = string.Concat(SelectedPreset.Name, "        ", SelectedPreset.Description);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -206,7 +206,7 @@ namespace FreeAllConverter
 				}
 				catch (Exception ex)
 				{
-					DvsMain.Log.Warning(string.Concat(StringPool.StringIndex.OuYRpcCyf7(4874), ex.Message));
+					DvsMain.Log.Warning(string.Concat(Resources2.ResourceIds.OuYRpcCyf7(4874), ex.Message));
 				}
 			}
 			UpdateTotalDuration();
@@ -214,7 +214,7 @@ namespace FreeAllConverter
 			{
 				this.fileList.EnsureVisible(this.fileList.Items.Count - 1);
 			}
-			fileDropZone.Invalidate();
+			fileDropZone.ApplyColumnLayout();
 			UpdateButtons();
 		}
 

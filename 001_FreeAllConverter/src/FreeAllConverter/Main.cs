@@ -29,10 +29,10 @@ namespace FreeAllConverter
 
         private string pendingFolder;
         private ResourceManager stringResources;
-        private ResourceManager resourceManager;
+        private ResourceManager resourceManager = new ResourceManager("FreeAllConverter.Resources.LocalizedStrings", typeof(DVDVideoSoft.Resources.CommonData).Assembly);
 
         // Property manager constants
-        public static readonly string iTunesPlaylistEnabled_PN;
+        public static readonly string iTunesPlaylistEnabled_PN = "iTunesPlaylistEnabled";
 
         // Forms instances
         private FormProgress _formProgress;
@@ -118,10 +118,61 @@ namespace FreeAllConverter
         ToolStripMenuItem programsMenuItem;
         TextBox presetDescriptionBox;
 
+        // Created by InitializeComponent under these names.
+        OpenFileDialog addFilesDialog;
+        ContextMenuStrip fileListMenu;
+        ToolStripMenuItem clearStateMenuItem, openFolderMenuItem, actionMenuItem, updateMenuItem, importMenuItem, logMenuItem, extraMenuItem;
+        ToolStripSeparator separator1, separator2, separator3, separator4, separator5;
+        Button extraButton, actionButton, updateButton, resetButton, convertButton, autoTagButton, extensionButton;
+        Label topLine, captionLabel, bottomLine, outputFolderLabel;
+        ColumnHeader columnHeader1, columnHeader2;
+
+        public Main()
+        {
+            InitializeComponent();
+            fileDropZone = new FileDropZone();
+            Init(true);
+        }
+
+        // With a real extender each file takes two item slots.
+        private bool AppExtenderNeeded()
+        {
+            return !(appExtender is DummyExtender);
+        }
+
+        // Brings the total row and the buttons up to date after the list changed.
+        private void UpdateControls()
+        {
+            UpdateTotalDuration();
+            RefreshItems();
+        }
+
+        // Applies the settings the options dialog leaves in the provider.
+        private void ApplyOptions()
+        {
+            outputFolderBox.Text = getOutputFolder();
+            UpdateAccelerateEncoding();
+        }
+
+        private static string GetSuccessLogText()
+        {
+            return DVDVideoSoft.Resources.CommonData.AllFilesConverted;
+        }
+
+        private static string GetPartialSuccessText()
+        {
+            return DVDVideoSoft.Resources.CommonData.SomeFilesFailed;
+        }
+
+        private static string GetFailureText()
+        {
+            return DVDVideoSoft.Resources.CommonData.AllFilesFailed;
+        }
+
 
         public override void Init(bool configurationRequired, bool needToCreateDirs = true)
         {
-            Log.Debug(StringResources.Messages.GetString(130));
+            Log.Debug(Resources2.ResourceIds.GetString(130));
 
             try
             {
@@ -132,6 +183,7 @@ namespace FreeAllConverter
                 Log.Debug("InitValue - base.InitValue(configurationRequired): " + exception);
                 throw exception;
             }
+            pendingFolder = appRoamingPath;
 
             // The icon is looked up by assembly name; a missing or non-icon resource yields null.
             Icon = FreeAllConverter.Properties.Resources.ResourceManager.GetObject(appAsmName) as Icon;
@@ -155,9 +207,10 @@ namespace FreeAllConverter
             anchorItem = new ListViewItem();
             anchorItem.ForeColor = Color.FromArgb(176, 176, 176);
             anchorItem.Font = new Font("Cursor", 8, FontStyle.Bold);
-            anchorItem.SubItems.Add(StringResources.Messages.GetString(210));
+            anchorItem.SubItems.Add(Resources2.ResourceIds.GetString(210));
 
-            Log.Debug(StringResources.Messages.GetString(222));
+            Log.Debug(Resources2.ResourceIds.GetString(222));
+            isConfigured = true;
         }
 
         private void SaveDefaultSettings()
@@ -187,7 +240,7 @@ namespace FreeAllConverter
             // here, either the real extender or the dummy.
             SaveDefaultSettings();
 
-            appExtender = propman.GetCodeObject(StringResources.Messages.GetString(254)) as IAppExtender;
+            appExtender = propman.GetCodeObject(Resources2.ResourceIds.GetString(254)) as IAppExtender;
             GetProvider();
 
             // Falling back to DummyExtender lets later DoAction calls run without null checks.
@@ -207,7 +260,7 @@ namespace FreeAllConverter
             if (!(appExtender is DummyExtender))
             {
                 if (Log.IsTraceEnabled)
-                    Log.Trace(StringResources.Messages.GetString(280));
+                    Log.Trace(Resources2.ResourceIds.GetString(280));
                 appExtender.Init(Log, this, (ILocalizedFormList)locMgr, (IPropsCache)GetProvider(), propman, appRegKey);
             }
 
@@ -219,9 +272,9 @@ namespace FreeAllConverter
             if (string.IsNullOrEmpty(outputFolder))
                 outputFolder = FileUtils.GetDvsPath(FileUtils.DvsFolderType.Personal, appAsmName);
             // When the path lacks the ending checked here, a suffix is appended.
-            if (!outputFolder.EndsWith(StringResources.Messages.GetString(328)))
-                outputFolder = outputFolder + StringResources.Messages.GetString(334);
-            outputFolder.Replace(StringResources.Messages.GetString(340), StringResources.Messages.GetString(346));
+            if (!outputFolder.EndsWith(Resources2.ResourceIds.GetString(328)))
+                outputFolder = outputFolder + Resources2.ResourceIds.GetString(334);
+            outputFolder.Replace(Resources2.ResourceIds.GetString(340), Resources2.ResourceIds.GetString(346));
 
             outputFolderBox.Text = outputFolder;
             UpdateControls();
@@ -230,7 +283,7 @@ namespace FreeAllConverter
         private void ApplyThemeOnLoad(object sender, EventArgs e)
         {
             if (Log.IsTraceEnabled)
-                Log.Trace(StringResources.Messages.GetString(352));
+                Log.Trace(Resources2.ResourceIds.GetString(352));
 
             // The default theme id is used when the registry holds no value.
             currentTheme = registry.GetValue(DvsMain.CurrentTheme_RN, DvsMain.DefaultThemeId);
@@ -241,7 +294,7 @@ namespace FreeAllConverter
                 themeLoaded = themeLoader.Load(currentTheme);
 
             if (Log.IsTraceEnabled)
-                Log.Trace(StringResources.Messages.GetString(382));
+                Log.Trace(Resources2.ResourceIds.GetString(382));
 
             appExtender.DoAction(Defs.ACT.ModifyForm, this, null, themeLoader, null);
             // Subscribed only at this point, so selection changes made before it never reach
@@ -251,7 +304,7 @@ namespace FreeAllConverter
             // The inner cast truncates the measured text width before scaling, so 100.7 px becomes
             // 100 and then 130. The name column takes the rest less 4 px, so a 500 px list gives
             // 366.
-            fileList.Columns[1].Width = (int)((int)fileList.CreateGraphics().MeasureString(StringResources.Messages.GetString(440), fileList.Font).Width * 1.3);
+            fileList.Columns[1].Width = (int)((int)fileList.CreateGraphics().MeasureString(Resources2.ResourceIds.GetString(440), fileList.Font).Width * 1.3);
             fileList.Columns[0].Width = fileList.Width - fileList.Columns[1].Width - 4;
 
             // Init runs only on a drop zone not yet initialised, and Adjust below runs only on one
@@ -275,12 +328,12 @@ namespace FreeAllConverter
             if (CreateProgressForm() != null)
             {
                 if (Log.IsTraceEnabled)
-                    Log.Trace(StringResources.Messages.GetString(460));
+                    Log.Trace(Resources2.ResourceIds.GetString(460));
                 appExtender.DoAction(Defs.ACT.SetProgressForm, this, CreateProgressForm(), null, null);
             }
 
             if (Log.IsTraceEnabled)
-                Log.Trace(StringResources.Messages.GetString(528));
+                Log.Trace(Resources2.ResourceIds.GetString(528));
         }
     }
 }

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace DVDVideoSoft.Utils
 {
-    public static class Programs
+    public static partial class Programs
     {
         public const string DVS_REG_KEY = @"Software\DVDVideoSoft";
         public const string DVS_REG_ROOT = DVS_REG_KEY;
