@@ -202,7 +202,7 @@ namespace FreeAllConverter
 
 			fileDropZone.ApplyColumnLayout();
 
-			UpdateControls();
+			UpdateTotalDuration();
 
 			if (Log.IsTraceEnabled)
 			{
@@ -312,7 +312,7 @@ namespace FreeAllConverter
 
 			fileDropZone.ApplyColumnLayout();
 
-			UpdateControls();
+			UpdateTotalDuration();
 
 			appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset, GetConversionInfos(false));
 		}

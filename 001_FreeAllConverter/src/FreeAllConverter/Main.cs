@@ -140,13 +140,6 @@ namespace FreeAllConverter
             return !(appExtender is DummyExtender);
         }
 
-        // Brings the total row and the buttons up to date after the list changed.
-        private void UpdateControls()
-        {
-            UpdateTotalDuration();
-            RefreshItems();
-        }
-
         // Applies the settings the options dialog leaves in the provider.
         private void ApplyOptions()
         {
@@ -277,7 +270,7 @@ namespace FreeAllConverter
             outputFolder.Replace(Resources2.ResourceIds.GetString(340), Resources2.ResourceIds.GetString(346));
 
             outputFolderBox.Text = outputFolder;
-            UpdateControls();
+            UpdateTotalDuration();
         }
 
         private void ApplyThemeOnLoad(object sender, EventArgs e)

@@ -123,6 +123,11 @@ namespace DVDVideoSoft.AppFx
                 m_bHasShown = true;
                 if (splash != null)
                     splash.Close();
+                // The window takes the focus from the closed splash; where no window manager
+                // hands it over (a bare X display), the form reports its activation itself.
+                Activate();
+                if (ActiveForm != this)
+                    OnActivated(EventArgs.Empty);
             };
         }
 
@@ -139,8 +144,8 @@ namespace DVDVideoSoft.AppFx
             if (needToCreateDirs)
                 Directory.CreateDirectory(appRoamingPath);
 
-            string appPath = Path.GetDirectoryName(Application.ExecutablePath);
-            propman = new AppProperties(appPath);
+            string exePath = new Uri(GetType().Assembly.CodeBase).LocalPath, appPath = Path.GetDirectoryName(exePath);
+            propman = new AppProperties(exePath);
             controller = new Controller { PropMan = propman };
             registry = new AppRegistry(appRegKey);
             provider = new PropsProvider(new RegistryPropsReader(appRegKey));
@@ -221,7 +226,7 @@ namespace DVDVideoSoft.AppFx
         {
             if (Regedit.ReadInt(false, Programs.GetRegKey(Programs.ID.Manager), Defs.PN.ShowPrerequisiteForm.ToString(), 0) != 1)
                 return;
-            string exe = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "PrerequisiteCheck.exe");
+            string exe = Path.Combine(propman[Defs.PN.AppPath.ToString()], "PrerequisiteCheck.exe");
             if (File.Exists(exe))
                 Process.Start(exe);
         }

@@ -124,11 +124,11 @@ namespace DVDVideoSoft.Utils
     {
         private readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
-        public AppProperties(string appPath)
+        public AppProperties(string exePath)
         {
-            foreach (string key in ConfigurationManager.AppSettings.AllKeys)
-                values[key] = ConfigurationManager.AppSettings[key];
-            values[AppFxApi.Defs.PN.AppPath.ToString()] = appPath;
+            foreach (KeyValueConfigurationElement e in ConfigurationManager.OpenExeConfiguration(exePath).AppSettings.Settings)
+                values[e.Key] = e.Value;
+            values[AppFxApi.Defs.PN.AppPath.ToString()] = Path.GetDirectoryName(exePath);
         }
 
         public string this[string name]
