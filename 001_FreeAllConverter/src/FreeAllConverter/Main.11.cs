@@ -104,7 +104,7 @@ namespace FreeAllConverter
 			Log.Debug(Resources2.ResourceIds.OuYRpcCyf7(5202));
 
 			// Assumes a selection exists; with none, SelectedIndices[0] throws.
-			string str = (string)fileList.Items[fileList.SelectedIndices[0]].Tag;
+			string str = fileList.Items[fileList.SelectedIndices[0]].Name;
 
 			if (AudioFormat.IsPlayable(str))
 			{

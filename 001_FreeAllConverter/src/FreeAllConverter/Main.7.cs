@@ -118,6 +118,7 @@ namespace FreeAllConverter
             else
                 item = fileList.Items.Add(sFileName);
 
+            item.Name = sFileName;
             item.SubItems.Add(dateTime);
             GetNameFormatForm().Extension = GetPresetExtension();
 
