@@ -19,7 +19,7 @@ namespace DVDVideoSoft.DialogForms
         public enum StringKind { Normal, InProgress, Success }
 
         public ProcessingString(string text, Color color) { Text = text; Color = color; }
-        public ProcessingString(string text, Icon icon, string message, Color color) : this(text + "  " + message, color) { Icon = icon; }
+        public ProcessingString(string text, Icon icon, string message, Color color) : this(string.IsNullOrEmpty(message) ? text : text + "  " + message, color) { Icon = icon; }
 
         public ProcessingString(StringKind kind)
         {

@@ -44,9 +44,15 @@ namespace TagAdapter
             }
         }
 
+        /// <summary>Writes the tags where the file's format has them; a missing file or a format without tags is left alone.</summary>
         public void Write(string fileName, TagsInfo info)
         {
-            using (TagLib.File file = TagLib.File.Create(fileName))
+            if (!File.Exists(fileName))
+                return;
+            TagLib.File file;
+            try { file = TagLib.File.Create(fileName); }
+            catch (TagLib.UnsupportedFormatException) { return; }
+            using (file)
             {
                 TagLib.Tag tag = file.Tag;
                 tag.Title = info.Title;
