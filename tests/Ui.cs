@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -33,9 +34,14 @@ namespace Tests
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
+        static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
         /// <summary>Runs action; the first modal form it opens is answered by clicking the button with buttonText
         /// (or closed when null). Returns the texts of that form's controls.</summary>
-        public static string AnswerModal(Action action, string buttonText = null)
+        public static string AnswerModal(Action action, string buttonText = null, Action<Form> fill = null)
         {
             string seen = null;
             Form[] before = Application.OpenForms.Cast<Form>().ToArray();
@@ -45,11 +51,12 @@ namespace Tests
                 Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !before.Contains(f) && f.Visible);
                 if (modal == null) return;
                 timer.Stop();
+                if (fill != null) fill(modal);
                 // Mono's message box draws its text itself, so its string fields are read too.
                 seen = modal.Text + "\n" + string.Join("\n", modal.Controls.Cast<Control>().Select(c => c.Text)
                     .Concat(modal.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
                         .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(modal))));
-                Button button = modal.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == buttonText);
+                Button button = All(modal).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == buttonText);
                 if (button != null) button.PerformClick(); else modal.Close();
             };
             timer.Start();
