@@ -92,8 +92,13 @@ namespace DVDVideoSoft.DialogForms
             Controls.Add(preview);
             Controls.Add(patternBox);
             patternBox.TextChanged += delegate { preview.Text = Format(patternBox.Text, "name") + Extension; };
-            okButton.Click += delegate { Pattern = patternBox.Text; Regedit.WriteValue(false, this.regKey, PatternValue, Pattern); };
-            Shown += delegate { patternBox.Text = Pattern; };
+            patternBox.Text = Pattern;
+            FormClosed += delegate
+            {
+                if (DialogResult == DialogResult.OK)
+                    Regedit.WriteValue(false, this.regKey, PatternValue, Pattern = patternBox.Text);
+                patternBox.Text = Pattern;
+            };
         }
 
         public string Extension { get; set; }
