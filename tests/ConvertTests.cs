@@ -31,7 +31,7 @@ namespace Tests
         }
 
         /// <summary>Starts the conversion as the Convert button does and pumps messages until the progress window reports completion or hides.</summary>
-        static FormProgress Convert(Main main, Action whileRunning = null)
+        internal static FormProgress Convert(Main main, Action whileRunning = null)
         {
             Ui.Field<Button>(main, "convertButton").PerformClick();
             var progress = (FormProgress)Ui.Call(main, "CreateProgressForm");

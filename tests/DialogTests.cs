@@ -19,12 +19,7 @@ namespace Tests
     {
         static T Find<T>(Form form, Func<T, bool> match) where T : Control
         {
-            return Descendants(form).OfType<T>().First(match);
-        }
-
-        static IEnumerable<Control> Descendants(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+            return Ui.All(form).OfType<T>().First(match);
         }
 
         /// <summary>A script that records its arguments in a file, to stand for a program the window starts.</summary>
@@ -93,7 +88,7 @@ namespace Tests
                 Ui.AnswerModal(() => Ui.Field<Button>(main, "settingsButton").PerformClick(), "OK", f =>
                 {
                     Find<CheckBox>(f, c => c.Text == CommonData.AddAsNewPreset).Checked = true;
-                    Descendants(f).OfType<TextBox>().First().Text = "My preset";
+                    Ui.All(f).OfType<TextBox>().First().Text = "My preset";
                 });
                 Assert.StartsWith("My preset", Ui.Field<TextBox>(main, "presetDescriptionBox").Text);
                 Assert.Equal(6, Ui.Field<DoubleCombo>(main, "presetCombo").Items.Count);

@@ -49,10 +49,7 @@ namespace Tests
                 Assert.Equal("Edited", Info(main, 0).Title);
                 Assert.Equal("Band", Info(main, 0).Artist);
 
-                Ui.Field<Button>(main, "convertButton").PerformClick();
-                var progress = (FormProgress)Ui.Call(main, "CreateProgressForm");
-                for (DateTime end = DateTime.Now.AddSeconds(30); progress.DisplayMode != ProgressDisplayMode.Completed && DateTime.Now < end; System.Threading.Thread.Sleep(20))
-                    Application.DoEvents();
+                ConvertTests.Convert(main);
                 using (TagLib.File file = TagLib.File.Create(Path.Combine(dir, "tagged.mp3")))
                 {
                     Assert.Equal("Edited", file.Tag.Title);
@@ -70,7 +67,7 @@ namespace Tests
                 Info(main, 0).Title = null;
                 Info(main, 0).Album = null;
                 Ui.AnswerModal(() => Ui.Field<Button>(main, "autoTagButton").PerformClick(), "OK",
-                    form => form.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<Button>().First(b => b.Text == DVDVideoSoft.Resources.CommonData.AutoTags).PerformClick());
+                    form => Ui.All(form).OfType<Button>().First(b => b.Text == DVDVideoSoft.Resources.CommonData.AutoTags).PerformClick());
                 Assert.Equal("Song", Info(main, 0).Title);
                 Assert.Equal("Record", Info(main, 0).Album);
             }

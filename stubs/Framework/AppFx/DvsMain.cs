@@ -41,12 +41,16 @@ namespace DVDVideoSoft.AppFx
         /// <summary>Re-applies one control's resources, found under its name, and with children true those of the controls it holds.</summary>
         protected void ApplyCultureForOne(Control control, bool children)
         {
-            var resources = new ComponentResourceManager(GetType());
+            ApplyCulture(new ComponentResourceManager(GetType()), control, children);
+        }
+
+        private void ApplyCulture(ComponentResourceManager resources, Control control, bool children)
+        {
             try { resources.ApplyResources(control, control == this ? "$this" : control.Name, Thread.CurrentThread.CurrentUICulture); }
             catch (System.Resources.MissingManifestResourceException) { return; }
             if (children)
                 foreach (Control child in control.Controls)
-                    ApplyCultureForOne(child, true);
+                    ApplyCulture(resources, child, true);
         }
     }
 

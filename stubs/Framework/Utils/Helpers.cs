@@ -49,12 +49,16 @@ namespace DVDVideoSoft.Utils
             return durations.Sum() * (audioBitrate + videoBitrate) * 1000 / 8;
         }
 
+        /// <summary>The mounted volume that holds the full path (the longest mount point that starts it), or null.</summary>
+        public static DriveInfo GetDrive(string fullPath)
+        {
+            return DriveInfo.GetDrives().Where(d => fullPath.StartsWith(d.Name, StringComparison.Ordinal))
+                .OrderByDescending(d => d.Name.Length).FirstOrDefault();
+        }
+
         public static ulong GetFreeSpaceOnDriveEx(string path)
         {
-            string full = Path.GetFullPath(path);
-            DriveInfo drive = DriveInfo.GetDrives().Where(d => full.StartsWith(d.Name, StringComparison.Ordinal))
-                .OrderByDescending(d => d.Name.Length).First();
-            return (ulong)drive.AvailableFreeSpace;
+            return (ulong)GetDrive(Path.GetFullPath(path)).AvailableFreeSpace;
         }
 
         public static bool CreateDirectoryWithAlternate(string path, string alternate)

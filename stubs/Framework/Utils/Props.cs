@@ -183,6 +183,8 @@ namespace DVDVideoSoft.Utils
         {
             level = Regedit.ReadInt(false, Path.Combine(Programs.DVS_REG_ROOT, AppFxApi.Defs.PN.Logger.ToString()), AppFxApi.Defs.PN.LogLevel.ToString(), 4);
             file = Path.Combine(LogFolder, name + ".log");
+            try { Directory.CreateDirectory(LogFolder); }
+            catch (Exception) { }
         }
 
         public static string LogFolder
@@ -206,7 +208,6 @@ namespace DVDVideoSoft.Utils
         {
             try
             {
-                Directory.CreateDirectory(LogFolder);
                 lock (this)
                     File.AppendAllText(file, string.Format("{0:u} {1} {2}{3}", DateTime.Now, kind, text, Environment.NewLine));
             }

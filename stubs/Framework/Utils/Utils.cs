@@ -55,9 +55,7 @@ namespace DVDVideoSoft.Utils
         public static uint GetDiskSerialNumber(string path)
         {
             string full = Path.GetFullPath(string.IsNullOrEmpty(path) ? Path.DirectorySeparatorChar.ToString() : path);
-            DriveInfo drive = DriveInfo.GetDrives()
-                .Where(d => full.StartsWith(d.Name, StringComparison.Ordinal))
-                .OrderByDescending(d => d.Name.Length).FirstOrDefault();
+            DriveInfo drive = FileUtils.GetDrive(full);
             string text = drive == null ? full : drive.Name + "|" + SafeFormat(drive) + "|" + SafeSize(drive);
             uint hash = 2166136261;
             foreach (char c in text)
