@@ -74,16 +74,18 @@ namespace Tests
         }
 
         [Fact]
-        public void ShowAgainCheckboxWritesTheRegistry()
+        public void ShowAgainCheckboxStartsCheckedAndOneClickWritesZero()
         {
             using (var main = new Main())
             {
                 var box = Ui.Field<CheckBox>(main, "checkBoxShowPrerequisite");
                 string key = Programs.GetRegKey(Programs.ID.Manager), name = Defs.PN.ShowPrerequisiteForm.ToString();
+                Assert.True(box.Checked);
+                main.Show();
+                Ui.Call(box, "OnClick", System.EventArgs.Empty);
+                Assert.Equal(0, Regedit.ReadInt(false, key, name, -1));
                 box.Checked = true;
                 Assert.Equal(1, Regedit.ReadInt(false, key, name, -1));
-                box.Checked = false;
-                Assert.Equal(0, Regedit.ReadInt(false, key, name, -1));
             }
         }
     }
