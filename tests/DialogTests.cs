@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using DVDVideoSoft.AppFx;
 using DVDVideoSoft.AppFxApi;
 using DVDVideoSoft.Controls;
 using DVDVideoSoft.Resources;
@@ -62,7 +63,35 @@ namespace Tests
         }
 
         [Fact]
-        public void ACultureSwitchChangesTheCategoryNames()
+        public void TheThemeChosenInOptionsIsLoadedAtTheNextStart()
+        {
+            string themes = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Main).Assembly.CodeBase).LocalPath), "Themes");
+            try
+            {
+                foreach (string name in new[] { DvsMain.DefaultThemeId, "Dark" })
+                {
+                    Directory.CreateDirectory(Path.Combine(themes, name));
+                    File.WriteAllText(Path.Combine(themes, name, "theme.ini"), "Borderless=0\n");
+                }
+                using (var main = App.Start())
+                {
+                    Assert.Equal(DvsMain.DefaultThemeId, Ui.Field<ThemeLoader>(main, "themeLoader").Name);
+                    Ui.AnswerModal(() => Ui.Field<Button>(main, "actionButton").PerformClick(), "OK",
+                        f => Find<ComboBox>(f, c => c.Items.Contains("Dark")).SelectedItem = "Dark");
+                    Assert.Equal("Dark", Ui.Field<ThemeLoader>(main, "themeLoader").Name);
+                    main.Close();
+                }
+                using (var main = App.Start(false))
+                    Assert.Equal("Dark", Ui.Field<ThemeLoader>(main, "themeLoader").Name);
+            }
+            finally
+            {
+                Directory.Delete(themes, true);
+            }
+        }
+
+        [Fact]
+        public void ACultureSwitchChangesTheCategoryNamesNowAndAtTheNextStart()
         {
             using (var main = App.Start())
             {
@@ -71,6 +100,9 @@ namespace Tests
                     Ui.Call(main, "FinishCultureChange", "ru-RU");
                     Assert.Equal("Аудио", Ui.Field<ComboBox>(main, "categoryComboBox").Items[0]);
                     Assert.Equal("ru-RU", Regedit.ReadString(false, Programs.GetRegKey(Programs.ID.Manager), Defs.PN.CurrentCulture.ToString(), null));
+                    Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");  // as a new process starts
+                    using (var next = App.Start(false))
+                        Assert.Equal("Аудио", Ui.Field<ComboBox>(next, "categoryComboBox").Items[0]);
                 }
                 finally
                 {

@@ -123,6 +123,29 @@ namespace Tests
 
                 Ui.Call(main, "RefreshSelectedItems", null, EventArgs.Empty);
                 Assert.Empty(list.Items);
+                Assert.False(Ui.Field<Button>(main, "updateButton").Enabled);
+            }
+        }
+
+        [Fact]
+        public void TheRemoveButtonFollowsTheSelectionAfterTheRefreshTimerTicks()
+        {
+            using (var main = App.Start())
+            {
+                Ui.Field<OpenFileDialog>(main, "addFilesDialog").FileName = "\"" + App.Tone() + "\" \"" + App.Clip() + "\"";
+                Ui.AnswerModal(() => Ui.Field<Button>(main, "resetButton").PerformClick(), "Open");
+                var list = List(main);
+                var remove = Ui.Field<Button>(main, "updateButton");
+                var timer = Ui.Field<Timer>(main, "refreshTimer2");
+                Assert.Equal(3, list.Items.Count);
+                list.SelectedItems.Clear();
+                list.Items[0].Selected = true;
+                while (timer.Enabled) Application.DoEvents();
+                Assert.True(remove.Enabled);
+                list.SelectedItems.Clear();
+                Assert.True(timer.Enabled);
+                while (timer.Enabled) Application.DoEvents();
+                Assert.False(remove.Enabled);
             }
         }
 

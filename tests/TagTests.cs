@@ -24,6 +24,7 @@ namespace Tests
         {
             var main = App.Start();
             Ui.Call(main, "AddFiles", new List<string> { file });
+            while (Ui.Field<Timer>(main, "refreshTimer2").Enabled) Application.DoEvents();
             return main;
         }
 

@@ -379,6 +379,15 @@ namespace FreeAllConverter
 			anchorItem.EnsureVisible();
 		}
 
+		/// <summary>
+		/// Redraws the total row and brings the buttons in line with the list.
+		/// </summary>
+		private void UpdateControls()
+		{
+			UpdateTotalDuration();
+			RefreshItems();
+		}
+
 		private void RefreshItems()
 		{
 			// selectedIndex stays -1 unless exactly one row is selected.

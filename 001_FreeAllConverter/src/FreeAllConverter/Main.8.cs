@@ -202,7 +202,7 @@ namespace FreeAllConverter
 
 			fileDropZone.ApplyColumnLayout();
 
-			UpdateTotalDuration();
+			UpdateControls();
 
 			if (Log.IsTraceEnabled)
 			{
@@ -217,10 +217,9 @@ namespace FreeAllConverter
 		/// </summary>
 		private void OnRefreshTick(object e, EventArgs o)
 		{
-			// The timer is disposed on its first tick, so this handler runs only once per timer
-			// instance.
+			// Restarting the timer delays the refresh until the selection has settled.
 			refreshTimer2.Stop();
-			refreshTimer2.Dispose();
+			refreshTimer2.Start();
 
 			if (anchorItem.Selected)
 			{
@@ -312,7 +311,7 @@ namespace FreeAllConverter
 
 			fileDropZone.ApplyColumnLayout();
 
-			UpdateTotalDuration();
+			UpdateControls();
 
 			appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset, GetConversionInfos(false));
 		}

@@ -270,7 +270,7 @@ namespace FreeAllConverter
             outputFolder.Replace(Resources2.ResourceIds.GetString(340), Resources2.ResourceIds.GetString(346));
 
             outputFolderBox.Text = outputFolder;
-            UpdateTotalDuration();
+            UpdateControls();
         }
 
         private void ApplyThemeOnLoad(object sender, EventArgs e)

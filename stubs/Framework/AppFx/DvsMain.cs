@@ -54,7 +54,8 @@ namespace DVDVideoSoft.AppFx
         }
     }
 
-    /// <summary>Keeps the forms that follow the culture; ApplyCultureForAll(null) reapplies the current one.</summary>
+    /// <summary>Keeps the forms that follow the culture; ApplyCultureForAll(null) applies the one
+    /// WriteCurrentCulture stored, if any, else reapplies the current one.</summary>
     public class LocalizationManager : ILocalizedFormList
     {
         private readonly List<ILocalizable> forms = new List<ILocalizable>();
@@ -72,6 +73,8 @@ namespace DVDVideoSoft.AppFx
 
         public void ApplyCultureForAll(string culture)
         {
+            if (culture == null)
+                culture = Regedit.ReadString(false, Programs.GetRegKey(Programs.ID.Manager), Defs.PN.CurrentCulture.ToString(), null);
             if (!string.IsNullOrEmpty(culture))
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);

@@ -29,14 +29,15 @@ namespace DVDVideoSoft.DialogForms
         public OptionsForm(Form main)
         {
             Text = CommonData.Options;
-            ClientSize = new Size(440, 330);
+            ClientSize = new Size(440, 352);
             outputFolder = AddRow(CommonData.OutputFolder, new TextBox());
             foreach (Defs.PN name in new[] { Defs.PN.ShutDown, Defs.PN.AddInputFolderName, Defs.PN.SaveInInputFolder, Defs.PN.EnableSounds, Defs.PN.AccelerateEncoding, Defs.PN.CreateITunesPlaylist })
                 flags[name] = AddRow("", new CheckBox { Text = name.ToString() });
             culture = AddRow(CommonData.Language, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
             theme = AddRow(CommonData.Theme, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
             logLevel = AddRow(Defs.PN.LogLevel.ToString(), new NumericUpDown { Minimum = 0, Maximum = 5 });
-            var updates = AddRow("", new Button { Text = CommonData.CheckForUpdates });
+            var updates = AddRow("", new Button { Text = CommonData.CheckForUpdates, AutoSize = true });
+            updates.Dock = DockStyle.None;
             updates.Click += delegate { if (CheckUpdatesClicked != null) CheckUpdatesClicked(this, EventArgs.Empty); };
         }
 
@@ -70,6 +71,7 @@ namespace DVDVideoSoft.DialogForms
             foreach (var flag in flags)
                 provider.set(flag.Key.ToString(), flag.Value.Checked);
             provider.set(Defs.PN.LogLevel.ToString(), (int)logLevel.Value);
+            provider.set(Defs.PN.CurrentTheme.ToString(), (string)theme.SelectedItem ?? oldTheme);
             Regedit.WriteValue(false, Path.Combine(Programs.DVS_REG_ROOT, Defs.PN.Logger.ToString()), Defs.PN.LogLevel.ToString(), (int)logLevel.Value);
             if ((string)culture.SelectedItem != oldCulture && CultureChanged != null)
                 CultureChanged((string)culture.SelectedItem);
