@@ -67,8 +67,9 @@ namespace Tests
 
                 string broken = Path.Combine(App.Media, "broken.cue");
                 File.WriteAllText(broken, "FILE \"gone.wav\" WAVE\n  TRACK 01 AUDIO\n    INDEX 01 00:00:00\n");
-                string shown = Ui.AnswerModal(() => Ui.AnswerModal(() => Add(main, broken)));
-                Assert.Contains(CommonData.FilesNotFound, shown);
+                string inner = null;  // either answerer may take the list of missing files first
+                string outer = Ui.AnswerModal(() => inner = Ui.AnswerModal(() => Add(main, broken)));
+                Assert.Contains(CommonData.FilesNotFound, outer + inner);
             }
         }
 
