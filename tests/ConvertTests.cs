@@ -93,6 +93,23 @@ namespace Tests
         }
 
         [Fact]
+        public void SavedInTheInputFolderTheOutputTakesTheInputNameWithThePresetExtension()
+        {
+            using (var main = App.Start())
+            {
+                string dir = Output(main);
+                Directory.CreateDirectory(dir);
+                string input = Path.Combine(dir, "tone.wav");
+                File.Copy(App.Tone(), input);
+                ((PropsProvider)Ui.Call(main, "GetProvider")).set(Defs.PN.SaveInInputFolder.ToString(), true);
+                Ui.Call(main, "AddFiles", new List<string> { input });
+                Convert(main);
+                Assert.Equal("mp3", Probe(Path.Combine(dir, "tone.mp3"), "format=format_name"));
+                Assert.False(File.Exists(Path.Combine(dir, "tone (1).mp3")));
+            }
+        }
+
+        [Fact]
         public void AnItemThatFailsGivesThePartialResultAndItsErrorRow()
         {
             using (var main = App.Start())

@@ -71,6 +71,22 @@ namespace Tests
         }
 
         [Fact]
+        public void WithoutTheConverterToolsTheStartShowsItsErrorDialogInsteadOfCrashing()
+        {
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(App.Key, false);
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FreeAllConverter.exe");
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardError = true };
+            psi.EnvironmentVariables["PATH"] = "/nonexistent";  // no ffmpeg, as on a machine without it
+            using (Process start = Process.Start(psi))
+            {
+                // The error dialog keeps the process waiting; an escaped exception ends it at once.
+                bool exited = start.WaitForExit(10000);
+                if (!exited) start.Kill();
+                Assert.False(exited, start.StandardError.ReadToEnd());
+            }
+        }
+
+        [Fact]
         public void WithAllowMultipleInstancesZeroASecondLaunchHandsOverAndExits()
         {
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(App.Key, false);

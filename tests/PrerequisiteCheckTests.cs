@@ -34,6 +34,7 @@ namespace Tests
                 Assert.StartsWith(StringResources.GpuAccelerationNotSupported, Ui.Field<Label>(main, "labelGpu").Text);
                 Assert.False(Ui.Field<Label>(main, "labelDrivers").Visible);
                 Assert.False(Ui.Field<Label>(main, "labelCodecPack").Visible);
+                Assert.False(Ui.Field<LinkLabel>(main, "linkLabelKLite").Visible);
             }
         }
 

@@ -164,6 +164,9 @@ namespace PrerequisiteCheck
                 labelCodecPack.Visible = false;
                 linkLabelCodecPack.Visible = false;
                 pictureBoxCodecPack.Visible = false;
+                labelKLite.Visible = false;
+                linkLabelKLite.Visible = false;
+                pictureBoxKLite.Visible = false;
                 labelKLiteNote.Visible = false;
                 // The note is cleared before resizing so that the shorter footer room is used.
                 labelNote.Text = "";

@@ -294,19 +294,20 @@ namespace FreeAllConverter
         {
             try
             {
-                WebClient wc = new WebClient();
-                // ops is dereferenced with no null check, so the default null argument throws and
-                // the method returns false.
-                if (!ops.IsEmpty())
+                using (WebClient wc = new WebClient())
                 {
-                    wc.Proxy = new WebProxy(ops.m_strAddress, ops.m_nPort);
+                    // Without proxy options (the default null) the download goes without a proxy.
+                    if (ops != null && !ops.IsEmpty())
+                    {
+                        wc.Proxy = new WebProxy(ops.m_strAddress, ops.m_nPort);
 
-                    NetworkCredential nc = new NetworkCredential("<PROXY_USER>", "<PROXY_PASSWORD>");
+                        NetworkCredential nc = new NetworkCredential("<PROXY_USER>", "<PROXY_PASSWORD>");
 
-                    wc.Proxy.Credentials = nc;
+                        wc.Proxy.Credentials = nc;
+                    }
+
+                    wc.DownloadFile(fNameRemote, fNameLocal);
                 }
-
-                wc.DownloadFile(fNameRemote, fNameLocal);
 
                 return true;
             }

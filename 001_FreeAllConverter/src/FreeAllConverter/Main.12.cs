@@ -70,6 +70,11 @@ namespace FreeAllConverter
 						tagsInfo.ArtworkFileName = "";
 					}
 				}
+				else
+				{
+					// A failed download leaves no usable file, so the name is cleared too.
+					tagsInfo.ArtworkFileName = "";
+				}
 			}
 
 			var tagsForm = GetTagsFormAdvanced();

@@ -28,10 +28,11 @@ namespace FreeAllConverter
             get
             {
                 // Returns true when the list is empty or when no output path has a taggable
-                // format.
+                // format. The total row has no Tag and is skipped.
                 bool anyTaggable = false;
                 foreach (ListViewItem item in fileList.Items)
-                    anyTaggable |= VideoDefs.IsTaggableFormat((item.Tag as ConversionItem).OutFilePath);
+                    if (item.Tag != null)
+                        anyTaggable |= VideoDefs.IsTaggableFormat((item.Tag as ConversionItem).OutFilePath);
                 return !anyTaggable;
             }
         }

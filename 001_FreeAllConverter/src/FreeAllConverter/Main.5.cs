@@ -252,7 +252,8 @@ namespace FreeAllConverter
 							{
 								if (parser.WrongFiles != null && parser.WrongFiles.Length != 0)
 								{
-									new ListMessageForm(CommonData.FilesNotFound, CommonData.FilesNotFound, parser.WrongFiles) { Icon = this.Icon }.ShowDialog();
+									using (ListMessageForm form = new ListMessageForm(CommonData.FilesNotFound, CommonData.FilesNotFound, parser.WrongFiles) { Icon = this.Icon })
+										form.ShowDialog();
 								}
 
 								// Only CUE tracks that have index entries are added.

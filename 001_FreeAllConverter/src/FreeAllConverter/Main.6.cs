@@ -337,8 +337,8 @@ namespace FreeAllConverter
 		}
 
 		/// <summary>
-		/// Makes one item's output path unique on disk and within the batch, then forces the preset
-		/// extension. index counts into SelectedItems when isSelected is true, otherwise into
+		/// Forces the preset extension on one item's output path, then makes it unique on disk and
+		/// within the batch. index counts into SelectedItems when isSelected is true, otherwise into
 		/// Items.
 		/// </summary>
 		private ConversionItem GetUniqueOutputItem(int index, string newExt, bool isSelected, List<string> addedNames)
@@ -348,6 +348,13 @@ namespace FreeAllConverter
 					: (ConversionItem)fileList.Items[index].Tag;
 
 			ResolveOutputPath(cur);
+
+			// The extension is set first, so the checks below test the path that will be written.
+			// The comparison ignores case, so ".MP3" against ".mp3" leaves the path as it is.
+			if (System.IO.Path.GetExtension(cur.OutFilePath).ToLower() != newExt.ToLower())
+			{
+				cur.OutFilePath = System.IO.Path.ChangeExtension(cur.OutFilePath, newExt);
+			}
 
 			//get unique name
 			if (System.IO.File.Exists(cur.OutFilePath))
@@ -362,12 +369,6 @@ namespace FreeAllConverter
 			{
 				filename = FileUtils.AppendIndexToFileName(filename);
 				cur.OutFilePath = System.IO.Path.GetDirectoryName(cur.OutFilePath) + System.IO.Path.DirectorySeparatorChar + filename + System.IO.Path.GetExtension(cur.OutFilePath);
-			}
-
-			// The comparison ignores case, so ".MP3" against ".mp3" leaves the path as it is.
-			if (System.IO.Path.GetExtension(cur.OutFilePath).ToLower() != newExt.ToLower())
-			{
-				cur.OutFilePath = System.IO.Path.ChangeExtension(cur.OutFilePath, newExt);
 			}
 
 			return cur;

@@ -267,7 +267,7 @@ namespace FreeAllConverter
             // When the path lacks the ending checked here, a suffix is appended.
             if (!outputFolder.EndsWith(Resources2.ResourceIds.GetString(328)))
                 outputFolder = outputFolder + Resources2.ResourceIds.GetString(334);
-            outputFolder.Replace(Resources2.ResourceIds.GetString(340), Resources2.ResourceIds.GetString(346));
+            outputFolder = outputFolder.Replace(Resources2.ResourceIds.GetString(340), Resources2.ResourceIds.GetString(346));
 
             outputFolderBox.Text = outputFolder;
             UpdateControls();
@@ -297,7 +297,8 @@ namespace FreeAllConverter
             // The inner cast truncates the measured text width before scaling, so 100.7 px becomes
             // 100 and then 130. The name column takes the rest less 4 px, so a 500 px list gives
             // 366.
-            fileList.Columns[1].Width = (int)((int)fileList.CreateGraphics().MeasureString(Resources2.ResourceIds.GetString(440), fileList.Font).Width * 1.3);
+            using (Graphics graphics = fileList.CreateGraphics())
+                fileList.Columns[1].Width = (int)((int)graphics.MeasureString(Resources2.ResourceIds.GetString(440), fileList.Font).Width * 1.3);
             fileList.Columns[0].Width = fileList.Width - fileList.Columns[1].Width - 4;
 
             // Init runs only on a drop zone not yet initialised, and Adjust below runs only on one

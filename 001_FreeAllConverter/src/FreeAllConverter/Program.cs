@@ -81,7 +81,7 @@ namespace FreeAllConverter {
                 else
                     oApplication.Run(args);
             }
-            catch (DivideByZeroException ex) {
+            catch (Exception ex) {
                 if (oSplash != null)
                     oSplash.Close();
 

@@ -59,6 +59,7 @@ namespace Launcher
 
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [STAThread]
         internal static void Main()
         {
             ApplyVisualStyles();
@@ -104,7 +105,7 @@ namespace Launcher
                     RunApplication(application, args);
                 }
             }
-            catch(DivideByZeroException ex) 
+            catch(Exception ex) 
             {
                 // The splash is closed first so it does not stay on screen over the modal error
                 // dialog.

@@ -69,7 +69,7 @@ namespace Launcher
                 // Clearing mainForm makes the code below return without running a message loop.
                 mainForm = null;
             }
-            catch (System.DivideByZeroException ex)
+            catch (System.Exception ex)
             {
                 // Application.Run didn't catch last exception
                 if (splash != null)

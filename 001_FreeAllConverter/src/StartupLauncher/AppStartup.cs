@@ -47,7 +47,7 @@ namespace StartupLauncher {
           }
           mainForm = null;
       }
-      catch (DivideByZeroException ex) {
+      catch (Exception ex) {
           if (splash != null) {
               splash.Close();
           }

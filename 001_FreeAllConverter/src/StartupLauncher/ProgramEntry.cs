@@ -53,7 +53,7 @@ namespace StartupLauncher {
                 // Clearing mainForm makes the code after the try block skip the message loop and
                 // exit.
                 mainForm = null;
-            } catch (System.DivideByZeroException ex) {
+            } catch (System.Exception ex) {
                 if ((object)splash != null) {
                     CloseForm(splash);
                 }

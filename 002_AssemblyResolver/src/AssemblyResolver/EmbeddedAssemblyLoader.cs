@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 
 namespace AssemblyResolver
 {
@@ -47,8 +48,10 @@ namespace AssemblyResolver
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
         {
+            // Resolution may run on several threads at once: the table is created once and its
+            // writes are synchronized.
             if (assemblies == null)
-                assemblies = new Hashtable();
+                Interlocked.CompareExchange(ref assemblies, Hashtable.Synchronized(new Hashtable()), null);
 
             // Requests are keyed by the short name, so any version or culture of a name is served
             // by the same cached assembly.
