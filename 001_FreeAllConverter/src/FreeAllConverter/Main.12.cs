@@ -56,23 +56,16 @@ namespace FreeAllConverter
 			if (!String.IsNullOrEmpty(artworkUrl))
 			{
 				tagsInfo.ArtworkFileName = GetArtworkFileName();
-				if (DownloadFile2(artworkUrl, tagsInfo.ArtworkFileName, GetProxyOptions()))
+				// A successful download is still checked on disk; after a failed download, or if no
+				// file is there, the name is cleared so no artwork entry points at a missing file.
+				if (DownloadFile2(artworkUrl, tagsInfo.ArtworkFileName, GetProxyOptions())
+					&& File.Exists(tagsInfo.ArtworkFileName))
 				{
-					// A successful download is still checked on disk; if no file is there, the
-					// name is cleared so no artwork entry points at a missing file.
-					if (File.Exists(tagsInfo.ArtworkFileName))
-					{
-						tagsInfo.Artworks.Add(ArtworkType.Original, tagsInfo.ArtworkFileName);
-						tagsInfo.Artworks.UsableArtwork = ArtworkType.Original;
-					}
-					else
-					{
-						tagsInfo.ArtworkFileName = "";
-					}
+					tagsInfo.Artworks.Add(ArtworkType.Original, tagsInfo.ArtworkFileName);
+					tagsInfo.Artworks.UsableArtwork = ArtworkType.Original;
 				}
 				else
 				{
-					// A failed download leaves no usable file, so the name is cleared too.
 					tagsInfo.ArtworkFileName = "";
 				}
 			}
