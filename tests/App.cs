@@ -8,7 +8,7 @@ using Microsoft.Win32;
 
 namespace Tests
 {
-    /// <summary>Starts 001's main window as the program does, on fresh settings, and makes media files with ffmpeg.</summary>
+    /// <summary>Starts FreeAllConverter's main window as the program does, on fresh settings, and makes media files with ffmpeg.</summary>
     internal static class App
     {
         public static readonly string Key = Programs.GetRegKey("FreeAllConverter");
