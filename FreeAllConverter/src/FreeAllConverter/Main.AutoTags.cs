@@ -95,7 +95,7 @@ namespace FreeAllConverter
 			if (String.IsNullOrEmpty(defaultPath) || !Directory.Exists(defaultPath))
 				defaultPath = appRoamingPath;
 
-			return FileUtils.AppendIndexToFileName(String.Format(Resources2.ResourceIds.OuYRpcCyf7(5484), defaultPath));
+			return FileUtils.AppendIndexToFileName(String.Format(Resources2.ResourceIds.GetString(5484), defaultPath));
 		}
 
 

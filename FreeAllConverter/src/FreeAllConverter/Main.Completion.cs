@@ -34,7 +34,7 @@ namespace FreeAllConverter
 		private void OnWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			if (Log.IsTraceEnabled)
-				Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(1238));
+				Log.Trace(Resources2.ResourceIds.GetString(1238));
 
 			// The converter is closed and the item index reset before any branch, so cancel and
 			// completion both leave the same idle state.
@@ -70,7 +70,7 @@ namespace FreeAllConverter
 			if (errorsCount > 0)
 			{
 				finishSound = Functions.FinishSound.Stopped;
-				sb.AppendFormat(Resources2.ResourceIds.OuYRpcCyf7(1286), errorsCount.ToString(), Environment.NewLine);
+				sb.AppendFormat(Resources2.ResourceIds.GetString(1286), errorsCount.ToString(), Environment.NewLine);
 				if (Log.IsErrorEnabled)
 					Log.Error(sb.ToString());
 			}
@@ -85,14 +85,14 @@ namespace FreeAllConverter
 			this.PlayFinishSound(finishSound);
 
 			if (Log.IsTraceEnabled)
-				Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(1378));
+				Log.Trace(Resources2.ResourceIds.GetString(1378));
 
 			// Runs after the result sound and before PostConvert; the point passes the selected
 			// preset's frame size (width, height) together with the error count.
 			this.appExtender.DoAction(ACT.OnAllItemsComplete, this, new Point(SelectedPreset.VideoWidth, SelectedPreset.VideoHeight), errorsCount, null);
 
 			if (Log.IsTraceEnabled)
-				Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(1452));
+				Log.Trace(Resources2.ResourceIds.GetString(1452));
 
 			object ret = this.appExtender.DoAction(ACT.PostConvert, this, getOutputFolder(), errorsCount, this.conversionItems);
 			// A null return from PostConvert counts as not handled, so the shutdown prompt can
@@ -110,12 +110,12 @@ namespace FreeAllConverter
 			if (GetProvider().get<bool>(PN.ShutDown.ToString()) && !postConvertHandled)
 			{
 				CreateProgressForm().HideAndClear();
-				Log.Debug(Resources2.ResourceIds.OuYRpcCyf7(1512));
+				Log.Debug(Resources2.ResourceIds.GetString(1512));
 
 				ShutDownWarningForm warningForm = new ShutDownWarningForm(this);
 				if (warningForm.ShowModal() == DialogResult.OK)
 				{
-					Log.Debug(Resources2.ResourceIds.OuYRpcCyf7(1570));
+					Log.Debug(Resources2.ResourceIds.GetString(1570));
 					Functions.Shutdown(false, true);
 					// Returns right after requesting shutdown, so no result string is added and
 					// the dialog is not switched to Completed.
@@ -144,12 +144,12 @@ namespace FreeAllConverter
 			{
 				CreateProgressForm().HideAndClear();
 				if (Log.IsTraceEnabled)
-					Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(1610));
+					Log.Trace(Resources2.ResourceIds.GetString(1610));
 				SetProgressValue(0);
 			}
 
 			if (Log.IsTraceEnabled)
-				Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(1662));
+				Log.Trace(Resources2.ResourceIds.GetString(1662));
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -270,10 +270,10 @@ namespace FreeAllConverter
 			// stopping startup.
 			try
 			{
-				this.addFilesButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.OuYRpcCyf7(1710)));
-				this.clearListButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.OuYRpcCyf7(1780)));
-				this.settingsButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.OuYRpcCyf7(1854)));
-				this.browseOutputButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.OuYRpcCyf7(1956)));
+				this.addFilesButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1710)));
+				this.clearListButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1780)));
+				this.settingsButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1854)));
+				this.browseOutputButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1956)));
 			}
 			catch
 			{

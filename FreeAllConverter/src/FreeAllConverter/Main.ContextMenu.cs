@@ -101,7 +101,7 @@ namespace FreeAllConverter
 
 		private void PlayPreviewAudio(object e, EventArgs o)
 		{
-			Log.Debug(Resources2.ResourceIds.OuYRpcCyf7(5202));
+			Log.Debug(Resources2.ResourceIds.GetString(5202));
 
 			// Assumes a selection exists; with none, SelectedIndices[0] throws.
 			string str = fileList.Items[fileList.SelectedIndices[0]].Name;
@@ -120,7 +120,7 @@ namespace FreeAllConverter
 				if (audioPlayer.IsOpen)
 					audioPlayer.Play(false);
 
-				Log.Debug(Resources2.ResourceIds.OuYRpcCyf7(5268));
+				Log.Debug(Resources2.ResourceIds.GetString(5268));
 			}
 			else
 			{
@@ -152,7 +152,7 @@ namespace FreeAllConverter
 			// The locale segment is added only when the culture maps to an id, so unsupported
 			// cultures get the default-language page.
 			if (!String.IsNullOrEmpty(localeId))
-				url.AppendFormat(Resources2.ResourceIds.OuYRpcCyf7(5192), localeId);
+				url.AppendFormat(Resources2.ResourceIds.GetString(5192), localeId);
 
 			url.Append(Programs.GetProgramPageUrlSubstring(Programs.ID.FreeDVDVideoConverter));
 			Process.Start(url.ToString());
@@ -243,7 +243,7 @@ namespace FreeAllConverter
             else if (result != 1289 && result != 1288)
                 MessageBox.Show(GetTagsForm(), Strings.TagsServiceErrorMessage, Strings.AppTitle);
 
-            Log.Error(Resources2.ResourceIds.OuYRpcCyf7(5334) + fPath + Resources2.ResourceIds.OuYRpcCyf7(5380) + result);
+            Log.Error(Resources2.ResourceIds.GetString(5334) + fPath + Resources2.ResourceIds.GetString(5380) + result);
         }
 
         private void UpdateTagsForm(String fPath, DictHelper data)

@@ -27,7 +27,7 @@ namespace FreeAllConverter
 				{
 					continue;
 				}
-				stringBuilder.AppendFormat(Resources2.ResourceIds.OuYRpcCyf7(4450), fileList.Items[index].Name);
+				stringBuilder.AppendFormat(Resources2.ResourceIds.GetString(4450), fileList.Items[index].Name);
 			}
 			StreamWriter writer = new StreamWriter(saveDialog.FileName);
 			writer.Write(stringBuilder.ToString());
@@ -53,16 +53,16 @@ namespace FreeAllConverter
 				}
 				catch (FileAdditionException ex)
 				{
-					stringBuilder.AppendFormat(Resources2.ResourceIds.OuYRpcCyf7(4464), Path.GetFileName(text));
+					stringBuilder.AppendFormat(Resources2.ResourceIds.GetString(4464), Path.GetFileName(text));
 					// A duplicate adds an extra note after its file name. Any other failure still
 					// lists the name, but the reason goes only to the log.
 					if (ex.ErrorCode == FileAdditionException.EErrorCode.kFileAlreadyExists)
 					{
-						stringBuilder.Append(Resources2.ResourceIds.OuYRpcCyf7(4476));
+						stringBuilder.Append(Resources2.ResourceIds.GetString(4476));
 					}
 					else if (DvsMain.Log.IsErrorEnabled)
 					{
-						DvsMain.Log.Error(string.Concat(Resources2.ResourceIds.OuYRpcCyf7(4526), ex.Message));
+						DvsMain.Log.Error(string.Concat(Resources2.ResourceIds.GetString(4526), ex.Message));
 					}
 				}
 				text = textReader.ReadLine();
@@ -74,7 +74,7 @@ namespace FreeAllConverter
 			{
 				return;
 			}
-			ShowMessageWithCaption(string.Concat(MyResManager.GetResString("mbImportListHeader"), Resources2.ResourceIds.OuYRpcCyf7(4576), stringBuilder.ToString()), MyResManager.GetResString("cNotification"));
+			ShowMessageWithCaption(string.Concat(MyResManager.GetResString("mbImportListHeader"), Resources2.ResourceIds.GetString(4576), stringBuilder.ToString()), MyResManager.GetResString("cNotification"));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -115,7 +115,7 @@ namespace FreeAllConverter
 			{
 				if (DvsMain.Log.IsErrorEnabled)
 				{
-					DvsMain.Log.Error(string.Concat(Resources2.ResourceIds.OuYRpcCyf7(4666), ex.Message, Resources2.ResourceIds.OuYRpcCyf7(4778)));
+					DvsMain.Log.Error(string.Concat(Resources2.ResourceIds.GetString(4666), ex.Message, Resources2.ResourceIds.GetString(4778)));
 				}
 				outputFolderBox.Text = savedFolder;
 				return false;
@@ -125,9 +125,9 @@ namespace FreeAllConverter
 			{
 				outputFolderBox.Text = savedFolder;
 			}
-			if (!outputFolderBox.Text.EndsWith(Resources2.ResourceIds.OuYRpcCyf7(4784)))
+			if (!outputFolderBox.Text.EndsWith(Resources2.ResourceIds.GetString(4784)))
 			{
-				outputFolderBox.Text = string.Concat(outputFolderBox.Text, Resources2.ResourceIds.OuYRpcCyf7(4790));
+				outputFolderBox.Text = string.Concat(outputFolderBox.Text, Resources2.ResourceIds.GetString(4790));
 			}
 			string alternateFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 			// On success the folder is stored in both the registry and the provider. On failure,
@@ -160,7 +160,7 @@ namespace FreeAllConverter
 		{
 			if (DvsMain.Log.IsTraceEnabled)
 			{
-				DvsMain.Log.Trace(Resources2.ResourceIds.OuYRpcCyf7(4796));
+				DvsMain.Log.Trace(Resources2.ResourceIds.GetString(4796));
 			}
 			this.appExtender.DoAction(Defs.ACT.CheckButtonsState, null, null, null, null);
 			this.appExtender.DoAction(Defs.ACT.UpdateSize, this, EstimateOutputSizeKb(), SelectedPreset, GetConversionInfos(false));
@@ -206,7 +206,7 @@ namespace FreeAllConverter
 				}
 				catch (Exception ex)
 				{
-					DvsMain.Log.Warning(string.Concat(Resources2.ResourceIds.OuYRpcCyf7(4874), ex.Message));
+					DvsMain.Log.Warning(string.Concat(Resources2.ResourceIds.GetString(4874), ex.Message));
 				}
 			}
 			UpdateTotalDuration();

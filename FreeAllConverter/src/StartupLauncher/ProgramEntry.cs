@@ -22,7 +22,7 @@ namespace StartupLauncher {
             try {
                 // A missing resource or a splash failure must not stop startup; the empty catch
                 // lets the program continue with splash still null.
-                splash = DVDVideoSoft.Utils.Splash.ShowSplash(programName, new System.Drawing.Bitmap((System.IO.Stream)GetManifestResourceStream2(GetTypeFromHandle(typeof(DVDVideoSoft.Resources.CommonData).TypeHandle).Assembly, Resources2.ResourceIds.OuYRpcCyf7(10478))));
+                splash = DVDVideoSoft.Utils.Splash.ShowSplash(programName, new System.Drawing.Bitmap((System.IO.Stream)GetManifestResourceStream2(GetTypeFromHandle(typeof(DVDVideoSoft.Resources.CommonData).TypeHandle).Assembly, Resources2.ResourceIds.GetString(10478))));
                 // The single-instance application keeps the splash so OnCreateMainForm can hand it
                 // to the main form if that path is taken.
                 SetSingleInstanceSplash(app, splash);
@@ -84,7 +84,7 @@ namespace StartupLauncher {
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void InitializeDependencies() {
-            AppSetup.Initializer.jJ6b9Uxz5Y0to();
+            AppSetup.Initializer.Initialize();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetCommandLineArgs() {
@@ -147,7 +147,7 @@ namespace StartupLauncher {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public SingleInstanceApp() {
                 InitializeCore();
-                aV2edOCRB8lICW2qq7C(this);
+                ConfigureInstance(this);
                 // With IsSingleInstance true, a later launch signals the running copy and exits
                 // instead of opening a second window.
                 SetSingleInstance(this, true);
@@ -173,7 +173,7 @@ namespace StartupLauncher {
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static void InitializeCore() {
-                AppSetup.Initializer.jJ6b9Uxz5Y0to();
+                AppSetup.Initializer.Initialize();
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static void SetSingleInstance(object app, bool value) {

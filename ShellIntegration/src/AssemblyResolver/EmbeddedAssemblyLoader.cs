@@ -68,7 +68,7 @@ namespace AssemblyResolver
                     // The resource name is the prefix plus Base64 of the MD5 of the UTF-16 short
                     // name. MD5 gives 16 bytes, which is always 24 Base64 characters ending in
                     // "==".
-                    string filename = (string)ConcatStrings(Strings.Lookup.gXtXKrPnX(70),
+                    string filename = (string)ConcatStrings(Strings.Lookup.GetString(70),
                         ToBase64(ComputeHash2(md5, nameBytes)));
 
                     var stream = (Stream)GetManifestResourceStream(

@@ -45,18 +45,18 @@ namespace ShellIntegration
                 // is taken from the raw args and keeps its case.
                 string keyValue = (string)ToLowerText(args[k]);
 
-                if (StringEquals(keyValue, Strings.Lookup.gXtXKrPnX(0)) ||
-                    StringEquals(keyValue, Strings.Lookup.gXtXKrPnX(8)))
+                if (StringEquals(keyValue, Strings.Lookup.GetString(0)) ||
+                    StringEquals(keyValue, Strings.Lookup.GetString(8)))
                 {
                     install = true;
                 }
-                else if (StringEquals(keyValue, Strings.Lookup.gXtXKrPnX(16)) ||
-                         StringEquals(keyValue, Strings.Lookup.gXtXKrPnX(24)))
+                else if (StringEquals(keyValue, Strings.Lookup.GetString(16)) ||
+                         StringEquals(keyValue, Strings.Lookup.GetString(24)))
                 {
                     uninstall = true;
                 }
-                else if (StringEquals(keyValue, Strings.Lookup.gXtXKrPnX(32)) ||
-                         StringEquals(keyValue, Strings.Lookup.gXtXKrPnX(44)))
+                else if (StringEquals(keyValue, Strings.Lookup.GetString(32)) ||
+                         StringEquals(keyValue, Strings.Lookup.GetString(44)))
                 {
                     // An ID switch given as the last argument has no value after it, so it is
                     // ignored. If no other ID was given, the run returns ERR_EXCEPTION4.
