@@ -33,7 +33,7 @@ namespace Tests
         /// <summary>Starts the conversion as the Convert button does and pumps messages until the progress window reports completion or hides.</summary>
         internal static FormProgress Convert(Main main, Action whileRunning = null)
         {
-            while (Ui.Field<Timer>(main, "refreshTimer2").Enabled) Application.DoEvents();  // the buttons follow the selection
+            while (Ui.Field<Timer>(main, "selectionTimer").Enabled) Application.DoEvents();  // the buttons follow the selection
             Ui.Field<Button>(main, "convertButton").PerformClick();
             var progress = (FormProgress)Ui.Call(main, "CreateProgressForm");
             DateTime end = DateTime.Now.AddSeconds(60);

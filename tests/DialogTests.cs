@@ -46,12 +46,12 @@ namespace Tests
         {
             using (var main = App.Start())
             {
-                var actionButton = Ui.Field<Button>(main, "actionButton");
+                var optionsButton = Ui.Field<Button>(main, "optionsButton");
                 string folder = Path.Combine(App.Media, "opt-" + Guid.NewGuid().ToString("N"));
-                Ui.AnswerModal(() => actionButton.PerformClick(), "Cancel", f => Find<TextBox>(f, t => true).Text = folder + "-cancelled");
+                Ui.AnswerModal(() => optionsButton.PerformClick(), "Cancel", f => Find<TextBox>(f, t => true).Text = folder + "-cancelled");
                 Assert.NotEqual(folder + "-cancelled", Ui.Field<TextBox>(main, "outputFolderBox").Text);
 
-                Ui.AnswerModal(() => actionButton.PerformClick(), "OK", f =>
+                Ui.AnswerModal(() => optionsButton.PerformClick(), "OK", f =>
                 {
                     Find<TextBox>(f, t => true).Text = folder;
                     Find<CheckBox>(f, c => c.Text == Defs.PN.ShutDown.ToString()).Checked = true;
@@ -76,7 +76,7 @@ namespace Tests
                 using (var main = App.Start())
                 {
                     Assert.Equal(DvsMain.DefaultThemeId, Ui.Field<ThemeLoader>(main, "themeLoader").Name);
-                    Ui.AnswerModal(() => Ui.Field<Button>(main, "actionButton").PerformClick(), "OK",
+                    Ui.AnswerModal(() => Ui.Field<Button>(main, "optionsButton").PerformClick(), "OK",
                         f => Find<ComboBox>(f, c => c.Items.Contains("Dark")).SelectedItem = "Dark");
                     Assert.Equal("Dark", Ui.Field<ThemeLoader>(main, "themeLoader").Name);
                     main.Close();
@@ -117,7 +117,7 @@ namespace Tests
         {
             using (var main = App.Start())
             {
-                Ui.AnswerModal(() => Ui.Field<Button>(main, "settingsButton").PerformClick(), "OK", f =>
+                Ui.AnswerModal(() => Ui.Field<Button>(main, "editPresetsButton").PerformClick(), "OK", f =>
                 {
                     Find<CheckBox>(f, c => c.Text == CommonData.AddAsNewPreset).Checked = true;
                     Ui.All(f).OfType<TextBox>().First().Text = "My preset";
@@ -140,7 +140,7 @@ namespace Tests
                 Ui.Call(main, "AddFiles", new List<string> { App.Tone() });
                 try
                 {
-                    Ui.AnswerModal(() => Ui.Field<Button>(main, "extensionButton").PerformClick(), "OK", f => Find<TextBox>(f, t => true).Text = "{0}-x");
+                    Ui.AnswerModal(() => Ui.Field<Button>(main, "nameFormatButton").PerformClick(), "OK", f => Find<TextBox>(f, t => true).Text = "{0}-x");
                     var items = (IList<ConversionItem>)Ui.Call(main, "GetConversionItems", false);
                     Assert.Equal("tone-x.mp3", Path.GetFileName(items[0].OutFilePath));
                 }
@@ -159,7 +159,7 @@ namespace Tests
                 string twoTracks = App.Make("two-tracks.mkv", "-f lavfi -i sine=f=300:d=1 -f lavfi -i sine=f=600:d=1 -map 0 -map 1");
                 Ui.Call(main, "AddFiles", new List<string> { App.Tone(), twoTracks });
                 var list = Ui.Field<ListView>(main, "fileList");
-                var play = Ui.Field<ToolStripMenuItem>(main, "contextMenuItem");
+                var play = Ui.Field<ToolStripMenuItem>(main, "playMenuItem");
                 list.SelectedItems.Clear();
                 list.Items[0].Selected = true;
                 Ui.Call(main, "MenuOpening", null, new CancelEventArgs());

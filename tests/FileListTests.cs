@@ -106,25 +106,25 @@ namespace Tests
 
                 list.SelectedItems.Clear();
                 list.Items[0].Selected = true;
-                Ui.Call(main, "OnFileListChanged", null, EventArgs.Empty);
+                Ui.Call(main, "MoveSelectedItemsDown", null, EventArgs.Empty);
                 Assert.Equal(new[] { b, a, c }, Names(main));
-                Ui.Call(main, "MoveSelectedItems", null, EventArgs.Empty);
+                Ui.Call(main, "MoveSelectedItemsUp", null, EventArgs.Empty);
                 Assert.Equal(new[] { a, b, c }, Names(main));
 
                 list.SelectedItems.Clear();
                 list.Items[1].Selected = true;
-                Ui.Call(main, "UpdateItemList", null, EventArgs.Empty);
+                Ui.Call(main, "RemoveSelectedItems", null, EventArgs.Empty);
                 Assert.Equal(new[] { a, c }, Names(main));
                 Assert.Null(list.Items[list.Items.Count - 1].Tag);
 
-                Ui.Call(main, "ctlMain_SelectAll_Click", null, EventArgs.Empty);
+                Ui.Call(main, "SelectAllItems", null, EventArgs.Empty);
                 Assert.Equal(2, list.SelectedItems.Count);  // the total row gives its selection to the row above
                 Ui.Call(main, "MenuOpening", null, new CancelEventArgs());
                 Assert.False(Ui.Field<ToolStripMenuItem>(main, "openFolderMenuItem").Enabled);
 
-                Ui.Call(main, "RefreshSelectedItems", null, EventArgs.Empty);
+                Ui.Call(main, "ClearList", null, EventArgs.Empty);
                 Assert.Empty(list.Items);
-                Assert.False(Ui.Field<Button>(main, "updateButton").Enabled);
+                Assert.False(Ui.Field<Button>(main, "removeButton").Enabled);
             }
         }
 
@@ -134,10 +134,10 @@ namespace Tests
             using (var main = App.Start())
             {
                 Ui.Field<OpenFileDialog>(main, "addFilesDialog").FileName = "\"" + App.Tone() + "\" \"" + App.Clip() + "\"";
-                Ui.AnswerModal(() => Ui.Field<Button>(main, "resetButton").PerformClick(), "Open");
+                Ui.AnswerModal(() => Ui.Field<Button>(main, "addFilesButton").PerformClick(), "Open");
                 var list = List(main);
-                var remove = Ui.Field<Button>(main, "updateButton");
-                var timer = Ui.Field<Timer>(main, "refreshTimer2");
+                var remove = Ui.Field<Button>(main, "removeButton");
+                var timer = Ui.Field<Timer>(main, "selectionTimer");
                 Assert.Equal(3, list.Items.Count);
                 list.SelectedItems.Clear();
                 list.Items[0].Selected = true;
@@ -155,7 +155,7 @@ namespace Tests
         {
             using (var main = App.Start())
             {
-                string shown = Ui.AnswerModal(() => Ui.Field<Button>(main, "resetButton").PerformClick());
+                string shown = Ui.AnswerModal(() => Ui.Field<Button>(main, "addFilesButton").PerformClick());
                 Assert.NotNull(shown);
                 Assert.Empty(List(main).Items);
             }

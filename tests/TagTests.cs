@@ -24,7 +24,7 @@ namespace Tests
         {
             var main = App.Start();
             Ui.Call(main, "AddFiles", new List<string> { file });
-            while (Ui.Field<Timer>(main, "refreshTimer2").Enabled) Application.DoEvents();
+            while (Ui.Field<Timer>(main, "selectionTimer").Enabled) Application.DoEvents();
             return main;
         }
 
@@ -45,7 +45,7 @@ namespace Tests
             {
                 string dir = Path.Combine(App.Media, "tags-" + Guid.NewGuid().ToString("N"));
                 ((PropsProvider)Ui.Call(main, "GetProvider")).set(Defs.PN.OutputFolder.ToString(), dir);
-                Ui.AnswerModal(() => Ui.Field<Button>(main, "autoTagButton").PerformClick(), "OK",
+                Ui.AnswerModal(() => Ui.Field<Button>(main, "editTagsButton").PerformClick(), "OK",
                     form => ((TextBox)Ui.Field<TextBox>(form, "title")).Text = "Edited");
                 Assert.Equal("Edited", Info(main, 0).Title);
                 Assert.Equal("Band", Info(main, 0).Artist);
@@ -67,7 +67,7 @@ namespace Tests
                 // The advanced dialog's auto-tags button fills its fields; OK applies them to the row.
                 Info(main, 0).Title = null;
                 Info(main, 0).Album = null;
-                Ui.AnswerModal(() => Ui.Field<Button>(main, "autoTagButton").PerformClick(), "OK",
+                Ui.AnswerModal(() => Ui.Field<Button>(main, "editTagsButton").PerformClick(), "OK",
                     form => Ui.All(form).OfType<Button>().First(b => b.Text == DVDVideoSoft.Resources.CommonData.AutoTags).PerformClick());
                 Assert.Equal("Song", Info(main, 0).Title);
                 Assert.Equal("Record", Info(main, 0).Album);

@@ -15,9 +15,9 @@ namespace FreeAllConverter
 {
 	public sealed partial class Main: DvsMain
 	{
-		private void InitializeView2()
+		private void InitializeCategories()
 		{
-			isClosing = DVDVideoSoft.Utils.NativeMethods.IsThemeActive() == 0;
+			isClassicTheme = DVDVideoSoft.Utils.NativeMethods.IsThemeActive() == 0;
 
 			// The handler is detached while the items are rebuilt, so clearing and refilling the
 			// list does not fire OnCategoryChanged.
@@ -40,7 +40,7 @@ namespace FreeAllConverter
 		{
 			if (borderless)
 			{
-				fileDropZone.Adjust(themeLoader.IsBorderless, borderless);
+				layoutAdjuster.Adjust(themeLoader.IsBorderless, borderless);
 			}
 
 			string showLabels = null;
@@ -57,7 +57,7 @@ namespace FreeAllConverter
 
 			if (borderless)
 			{
-				fileDropZone.ApplyColumnLayout();
+				layoutAdjuster.ApplyColumnLayout();
 			}
 		}
 
@@ -129,9 +129,9 @@ namespace FreeAllConverter
             }
             catch (Exception)
             {
-                if (!isLoadingTheme)
+                if (!presetsReloadTried)
                 {
-                    isLoadingTheme = true;
+                    presetsReloadTried = true;
 
                     // The new name is built from the original folder, base name and extension with
                     // resource text between them. AppendIndexToFileName then adds an index to this
@@ -145,7 +145,7 @@ namespace FreeAllConverter
                     corruptedFile = FileUtils.AppendIndexToFileName(corruptedFile);
 
                     // The damaged file is moved aside before retrying, so the recursive call finds
-                    // no presets file and copies the default one in again. isLoadingTheme allows
+                    // no presets file and copies the default one in again. presetsReloadTried allows
                     // only one such retry; a second failure returns false.
                     File.Move(presetsFileFullName, corruptedFile);
 
@@ -161,13 +161,13 @@ namespace FreeAllConverter
 
 		private void UpdateButtons()
 		{
-			updateButton.Enabled = fileList.SelectedIndices.Count > 0;
+			removeButton.Enabled = fileList.SelectedIndices.Count > 0;
 
-			// With DummyExtender, convertButton follows startButton. Otherwise the extender
+			// With DummyExtender, convertButton follows removeButton. Otherwise the extender
 			// decides the button states.
 			if (appExtender is DummyExtender)
 			{
-				convertButton.Enabled = updateButton.Enabled;
+				convertButton.Enabled = removeButton.Enabled;
 			}
 			else
 			{
@@ -179,28 +179,28 @@ namespace FreeAllConverter
 				appExtender.DoAction(Defs.ACT.CheckButtonsState, this, SelectedPreset, null, null);
 			}
 
-			autoTagButton.Enabled = fileList.Items.Count > 0;
+			editTagsButton.Enabled = fileList.Items.Count > 0;
 
-			clearListButton.Enabled = fileList.Items.Count > 1 && fileList.SelectedItems.Count == 1;
-			addFilesButton.Enabled = clearListButton.Enabled;
+			downButton.Enabled = fileList.Items.Count > 1 && fileList.SelectedItems.Count == 1;
+			upButton.Enabled = downButton.Enabled;
 
-			clearListButton.Enabled = fileList.SelectedIndices.Count != 0 && fileList.Items.Count > 1;
+			downButton.Enabled = fileList.SelectedIndices.Count != 0 && fileList.Items.Count > 1;
 
 			foreach (int index in fileList.SelectedIndices)
 			{
 				if (index == fileList.Items.Count - 2)
 				{
-					clearListButton.Enabled = false;
+					downButton.Enabled = false;
 				}
 			}
 
-			addFilesButton.Enabled = fileList.SelectedIndices.Count != 0 && fileList.Items.Count > 1;
+			upButton.Enabled = fileList.SelectedIndices.Count != 0 && fileList.Items.Count > 1;
 
 			foreach (int index in fileList.SelectedIndices)
 			{
 				if (index == 0)
 				{
-					addFilesButton.Enabled = false;
+					upButton.Enabled = false;
 				}
 			}
 		}
@@ -323,7 +323,7 @@ namespace FreeAllConverter
 				fileList.Items[lastIndex].Focused = true;
 				fileList.EnsureVisible(lastIndex);
 
-				fileDropZone.ApplyColumnLayout();
+				layoutAdjuster.ApplyColumnLayout();
 			}
 
 			Cursor.Current = Cursors.Default;
@@ -352,9 +352,9 @@ namespace FreeAllConverter
 		{
 			// The total row is removed first so it is not counted as a file, and it is re-added as
 			// the last row. With fewer than two files it stays removed.
-			if (fileList.Items.Contains(anchorItem))
+			if (fileList.Items.Contains(totalRow))
 			{
-				fileList.Items.Remove(anchorItem);
+				fileList.Items.Remove(totalRow);
 			}
 
 			if (fileList.Items.Count < 2)
@@ -373,11 +373,11 @@ namespace FreeAllConverter
 			}
 
 			// The cast to int drops any fraction before formatting.
-			anchorItem.SubItems[1].Text = string.Format(Resources2.ResourceIds.GetString(2706),
+			totalRow.SubItems[1].Text = string.Format(Resources2.ResourceIds.GetString(2706),
 				FormattingFunctions.FormatTime((int)totalDuration));
 
-			fileList.Items.Add(anchorItem);
-			anchorItem.EnsureVisible();
+			fileList.Items.Add(totalRow);
+			totalRow.EnsureVisible();
 		}
 
 		/// <summary>

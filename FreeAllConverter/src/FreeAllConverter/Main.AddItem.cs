@@ -33,10 +33,10 @@ namespace FreeAllConverter
                 if (string.Compare(listItem.Text, sFileName, true) == 0)
                     throw new FileAdditionException(FileAdditionException.EErrorCode.kFileAlreadyExists);
 
-                // This check runs only while the list already holds items, and it takes anchorItem
+                // This check runs only while the list already holds items, and it takes totalRow
                 // out before a real item is added.
-                if (fileList.Items.Contains(anchorItem))
-                    fileList.Items.Remove(anchorItem);
+                if (fileList.Items.Contains(totalRow))
+                    fileList.Items.Remove(totalRow);
             }
 
             InitializeConverter().Open(sFileName);

@@ -14,7 +14,7 @@ namespace FreeAllConverter
 	public sealed partial class Main : DvsMain
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void ApplyRockIdTags(String artistName, DictHelper answerDict, TagsInfo tagsInfo)
+		private void ApplyRockIdTags(String filePath, DictHelper answerDict, TagsInfo tagsInfo)
 		{
 			// A null answer returns before anything runs, so the tags stay as they were and the
 			// tag editor is not refreshed.
@@ -58,7 +58,7 @@ namespace FreeAllConverter
 				tagsInfo.ArtworkFileName = GetArtworkFileName();
 				// A successful download is still checked on disk; after a failed download, or if no
 				// file is there, the name is cleared so no artwork entry points at a missing file.
-				if (DownloadFile2(artworkUrl, tagsInfo.ArtworkFileName, GetProxyOptions())
+				if (DownloadFile(artworkUrl, tagsInfo.ArtworkFileName, GetProxyOptions())
 					&& File.Exists(tagsInfo.ArtworkFileName))
 				{
 					tagsInfo.Artworks.Add(ArtworkType.Original, tagsInfo.ArtworkFileName);

@@ -17,9 +17,9 @@ namespace FreeAllConverter
 {
     public sealed partial class Main : DvsMain
     {
-        private delegate void FileErrorHandler(string filename, int errId, DictHelper dict);
+        private delegate void AnalysisResultHandler(string filename, int errId, DictHelper dict);
 
-        private partial class FileDropZone : LayoutAdjusterBase
+        private partial class LayoutAdjuster : LayoutAdjusterBase
         {
             /// <summary>
             /// Recomputes the first column's width each time from its stored width, so repeated

@@ -31,7 +31,7 @@ namespace FreeAllConverter
 		/// <summary>
 		/// [Event]
 		/// </summary>
-		private void StartConversion(object e, EventArgs o)
+		private void StartConversion(object sender, EventArgs e)
 		{
 			if (Log.IsTraceEnabled)
 			{
@@ -134,7 +134,7 @@ namespace FreeAllConverter
 		/// <summary>
 		/// [Event]
 		/// </summary>
-		private void ClearState(object e, EventArgs o)
+		private void OnAddFilesClick(object sender, EventArgs e)
 		{
 			AddFiles(null);
 		}
@@ -142,7 +142,7 @@ namespace FreeAllConverter
 		/// <summary>
 		/// [Event]
 		/// </summary>
-		private void UpdateItemList(object e, EventArgs o)
+		private void RemoveSelectedItems(object sender, EventArgs e)
 		{
 			var selectedCount = fileList.SelectedItems.Count;
 
@@ -151,8 +151,8 @@ namespace FreeAllConverter
 				return;
 			}
 
-			// A selection of only the anchor row removes nothing.
-			if (selectedCount == 1 && fileList.SelectedItems.Contains(anchorItem))
+			// A selection of only the total row removes nothing.
+			if (selectedCount == 1 && fileList.SelectedItems.Contains(totalRow))
 			{
 				return;
 			}
@@ -169,10 +169,10 @@ namespace FreeAllConverter
 				// The file being previewed is stopped before its row disappears.
 				if (audioPlayer.FileName == fileList.SelectedItems[0].Name)
 				{
-					PlayPreviewAudio(contextMenuItem, new EventArgs());
+					PlayPreviewAudio(playMenuItem, new EventArgs());
 				}
 
-				CollectArtworkPaths(fileList.SelectedItems[0].Tag as ConversionItem);
+				DeleteTemporaryArtworks(fileList.SelectedItems[0].Tag as ConversionItem);
 
 				fileList.SelectedItems[0].Remove();
 			}
@@ -200,7 +200,7 @@ namespace FreeAllConverter
 			fileList.EndUpdate();
 			fileList.Focus();
 
-			fileDropZone.ApplyColumnLayout();
+			layoutAdjuster.ApplyColumnLayout();
 
 			UpdateControls();
 
@@ -215,19 +215,19 @@ namespace FreeAllConverter
 		/// <summary>
 		/// [Event]
 		/// </summary>
-		private void OnRefreshTick(object e, EventArgs o)
+		private void OnFileListSelectionChanged(object sender, EventArgs e)
 		{
 			// Restarting the timer delays the refresh until the selection has settled.
-			refreshTimer2.Stop();
-			refreshTimer2.Start();
+			selectionTimer.Stop();
+			selectionTimer.Start();
 
-			if (anchorItem.Selected)
+			if (totalRow.Selected)
 			{
-				anchorItem.Selected = false;
+				totalRow.Selected = false;
 
-				var itemPosition = fileList.Items.IndexOf(anchorItem);
+				var itemPosition = fileList.Items.IndexOf(totalRow);
 
-				// Selection moves to the row above the anchor; when the anchor is first or absent
+				// Selection moves to the row above the total row; when it is first or absent
 				// (position 0 or -1) nothing is reselected.
 				if (itemPosition > 0)
 				{
@@ -244,13 +244,13 @@ namespace FreeAllConverter
 
 			audioPlayer.Close();
 
-			contextMenuItem.Text = Resources.MNU_PLAY;
+			playMenuItem.Text = Resources.MNU_PLAY;
 		}
 
 		/// <summary>
 		/// [Event]
 		/// </summary>
-		private void OnAudioTrackMenuOpening(object e, EventArgs o)
+		private void OnAudioTrackClick(object sender, EventArgs e)
 		{
 			var item = GetSingleSelectedItem();
 
@@ -262,7 +262,7 @@ namespace FreeAllConverter
 			// A menu entry without a tag selects track 0.
 			var trackId = 0;
 
-			var menuItem = e as ToolStripDropDownItem;
+			var menuItem = sender as ToolStripDropDownItem;
 
 			if (menuItem.Tag != null)
 			{
@@ -271,19 +271,19 @@ namespace FreeAllConverter
 
 			((ConversionInfo)item.Info).SelectedAudioTrackIds[0] = trackId;
 
-			(e as ToolStripMenuItem).Checked = true;
+			(sender as ToolStripMenuItem).Checked = true;
 		}
 
 		/// <summary>
 		/// [Event]
 		/// </summary>
-		private void OpenInExternalApp(object e, EventArgs o)
+		private void OpenInExternalApp(object sender, EventArgs e)
 		{
-			var ci = e as ToolStripMenuItem;
+			var menuItem = sender as ToolStripMenuItem;
 
 			try
 			{
-				var psi = new ProcessStartInfo(ci.Tag as string);
+				var psi = new ProcessStartInfo(menuItem.Tag as string);
 	
 				psi.UseShellExecute = true;
 	
@@ -298,18 +298,18 @@ namespace FreeAllConverter
 		/// <summary>
 		/// [Event]
 		/// </summary>
-		private void RefreshSelectedItems(object e, EventArgs o)
+		private void ClearList(object sender, EventArgs e)
 		{
 			// Cover-art files are collected before the items are cleared, since the tags are lost
 			// afterwards.
 			foreach (ListViewItem item in fileList.Items)
 			{
-				CollectArtworkPaths(item.Tag as ConversionItem);
+				DeleteTemporaryArtworks(item.Tag as ConversionItem);
 			}
 
 			fileList.Items.Clear();
 
-			fileDropZone.ApplyColumnLayout();
+			layoutAdjuster.ApplyColumnLayout();
 
 			UpdateControls();
 
@@ -320,7 +320,7 @@ namespace FreeAllConverter
 		/// Deletes temporary cover-art files only when auto-tagging is enabled; the artwork map is
 		/// emptied even if deleting a file fails.
 		/// </summary>
-		private void CollectArtworkPaths(ConversionItem item)
+		private void DeleteTemporaryArtworks(ConversionItem item)
 		{
 			if (!propman.ContainsKey(UI_EnableAutoTagging_PN))
 			{

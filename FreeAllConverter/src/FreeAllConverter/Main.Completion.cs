@@ -119,7 +119,7 @@ namespace FreeAllConverter
 					Functions.Shutdown(false, true);
 					// Returns right after requesting shutdown, so no result string is added and
 					// the dialog is not switched to Completed.
-					SetProgressValue(50);
+					CloseAfter(50);
 					return;
 				}
 			}
@@ -145,7 +145,7 @@ namespace FreeAllConverter
 				CreateProgressForm().HideAndClear();
 				if (Log.IsTraceEnabled)
 					Log.Trace(Resources2.ResourceIds.GetString(1610));
-				SetProgressValue(0);
+				CloseAfter(0);
 			}
 
 			if (Log.IsTraceEnabled)
@@ -153,21 +153,20 @@ namespace FreeAllConverter
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SetProgressValue(int value)
+		private void CloseAfter(int milliseconds)
 		{
 			// Calls from a worker thread are re-dispatched to the UI thread, because the timer and
 			// fields below belong to the form.
 			if (InvokeRequired)
 			{
-				VoidIntDelegate setProgressValue = new VoidIntDelegate(SetProgressValue);
-				Invoke(setProgressValue, new object[] { value });
+				Invoke(new VoidIntDelegate(CloseAfter), milliseconds);
 				return;
 			}
-			// Resetting the elapsed ticks lets the refresh timer animate toward the new value from
-			// a fresh start.
-			this.elapsedTicks = 0;
-			this.progressValue = value;
-			this.refreshTimer.Enabled = true;
+			// Resetting the elapsed time restarts the count, so the close timer closes the form once
+			// the given milliseconds have passed.
+			this.elapsedTime = 0;
+			this.closeDelay = milliseconds;
+			this.closeTimer.Enabled = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -270,9 +269,9 @@ namespace FreeAllConverter
 			// stopping startup.
 			try
 			{
-				this.addFilesButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1710)));
-				this.clearListButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1780)));
-				this.settingsButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1854)));
+				this.upButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1710)));
+				this.downButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1780)));
+				this.editPresetsButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1854)));
 				this.browseOutputButton.Image = new Bitmap(typeof(Main).Assembly.GetManifestResourceStream(Resources2.ResourceIds.GetString(1956)));
 			}
 			catch
@@ -282,7 +281,7 @@ namespace FreeAllConverter
 			#region Prohibiting of TagEditing
 			if (!FormattingFunctions.IsTrueValue(this.propman[DvsMain.App_TagsEditingEnabled_EN]))
 			{
-				this.autoTagButton.Visible = false;
+				this.editTagsButton.Visible = false;
 			}
 			#endregion
 

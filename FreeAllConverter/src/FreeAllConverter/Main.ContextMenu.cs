@@ -53,31 +53,31 @@ namespace FreeAllConverter
             }
         }
 
-		private void MenuOpening (object e, CancelEventArgs o)
+		private void MenuOpening (object sender, CancelEventArgs e)
 		{
 			openFolderMenuItem.Enabled = (fileList.SelectedItems.Count == 1);
 			// Convert needs exactly one selected file and the other command enabled as well.
-			convertMenuItem.Enabled = (openFolderMenuItem.Enabled && autoTagButton.Enabled);
-			selectAllMenuItem.Enabled = (0 < fileList.Items.Count);
+			editTagsMenuItem.Enabled = (openFolderMenuItem.Enabled && editTagsButton.Enabled);
+			exportListMenuItem.Enabled = (0 < fileList.Items.Count);
 
-			deleteMenuItem.Enabled = selectAllMenuItem.Enabled;
-			updateMenuItem.Enabled = selectAllMenuItem.Enabled;
-			audioTrackMenu.Enabled = selectAllMenuItem.Enabled;
+			clearListMenuItem.Enabled = exportListMenuItem.Enabled;
+			removeMenuItem.Enabled = exportListMenuItem.Enabled;
+			audioTrackMenu.Enabled = exportListMenuItem.Enabled;
 
 			bool bOneSelected = (fileList.SelectedItems.Count == 1);
 			UpdateMenuState(bOneSelected);
-			BuildAutoFillMenu(bOneSelected);
+			BuildAudioTrackMenu(bOneSelected);
 
 			BuildProgramMenu();
 		}
 
-		private void ctlMain_SelectAll_Click(object e, System.EventArgs o)
+		private void SelectAllItems(object sender, System.EventArgs e)
 		{
 	        foreach (ListViewItem lvi in fileList.Items)
                 lvi.Selected = true;
 		}
 
-		private void OnFileListMouseClick(object e, MouseEventArgs o)
+		private void OnFileListMouseClick(object sender, MouseEventArgs e)
 		{
 			// A click that leaves nothing selected selects the last file, so per-file menu items
 			// have a target; an empty list is left alone.
@@ -92,14 +92,14 @@ namespace FreeAllConverter
 
         #endregion
 
-		private void refreshTimer2_Tick(object e, EventArgs o)
+		private void OnSelectionTimerTick(object sender, EventArgs e)
 		{
 			// Stopping first makes the timer a one-shot delay: each Start yields one refresh.
-			refreshTimer2.Stop();
+			selectionTimer.Stop();
 			RefreshItems();
 		}
 
-		private void PlayPreviewAudio(object e, EventArgs o)
+		private void PlayPreviewAudio(object sender, EventArgs e)
 		{
 			Log.Debug(Resources2.ResourceIds.GetString(5202));
 
@@ -133,7 +133,7 @@ namespace FreeAllConverter
 			}
 		}
 
-		private void OpenHelpPage(object e, EventArgs o)
+		private void OpenHelpPage(object sender, EventArgs e)
 		{
 			Process process = new Process();
 			process.StartInfo.FileName = Programs.GetAppPath(appAsmName);
@@ -158,12 +158,12 @@ namespace FreeAllConverter
 			Process.Start(url.ToString());
 		}
 
-		private void ReportLog(object e, EventArgs o)
+		private void ReportLog(object sender, EventArgs e)
 		{
 			Functions.RunLogReport();
 		}
 
-		private void OnIgnoredEvent(object e, EventArgs o)
+		private void OnIgnoredEvent(object sender, EventArgs e)
 		{
 		}
 
@@ -175,62 +175,61 @@ namespace FreeAllConverter
 
             // Prefers the converted output when it exists, else the source file; items must hold
             // at least one entry.
-            string fPath = File.Exists(items[0].OutFilePath) ? items[0].OutFilePath : items[0].InputFilePath;
-            ShowTagsDialog(fPath);
+            string filePath = File.Exists(items[0].OutFilePath) ? items[0].OutFilePath : items[0].InputFilePath;
+            ShowTagsDialog(filePath);
         }
 
-        private void onCheckAutoTags(string fPath)
+        private void CheckAutoTags(string filePath)
         {
             int read = 0;
 
-            if (!File.Exists(fPath))
+            if (!File.Exists(filePath))
                 return;
 
             RockIdHelper helper = new RockIdHelper();
             DictHelper dict = new DictHelper();
-            read = helper.Analyze(fPath, dict);
+            read = helper.Analyze(filePath, dict);
 
-            HandleAnalysisResult(fPath, read, dict);
+            HandleAnalysisResult(filePath, read, dict);
         }
 
-        private void AnalyzeFileThread(Object fPath)
+        private void AnalyzeFileThread(Object filePath)
         {
-            onCheckAutoTags(fPath as String);
+            CheckAutoTags(filePath as String);
         }
 
-		private void ShowTagsDialog(string fPath)
+		private void ShowTagsDialog(string filePath)
         {
-            if (!File.Exists(fPath))
+            if (!File.Exists(filePath))
             {
                 return;
             }
 
             // Analysis runs on a worker while ShowModal blocks this thread; the worker closes the
             // dialog through HandleAnalysisResult.
-            Thread workThread;
-            workThread = new Thread(AnalyzeFileThread);
-            workThread.Start(fPath);
+            Thread workThread = new Thread(AnalyzeFileThread);
+            workThread.Start(filePath);
 
-            tagsForm2 = new GettingTagsForm(GetTagsFormAdvanced());
+            gettingTagsForm = new GettingTagsForm(GetTagsFormAdvanced());
 
-            tagsForm2.ShowModal(Path.GetFileName(fPath));
+            gettingTagsForm.ShowModal(Path.GetFileName(filePath));
 		}
 
         #endregion
 
         #region AfterReadInfo
 
-        private void HandleAnalysisResult(String fPath, int result, DictHelper data)
+        private void HandleAnalysisResult(String filePath, int result, DictHelper data)
         {
             // Called from the worker thread, so it marshals itself onto the UI thread before
             // touching forms.
             if (InvokeRequired)
             {
-                Invoke(new FileErrorHandler(HandleAnalysisResult), new object[] { fPath, result, data });
+                Invoke(new AnalysisResultHandler(HandleAnalysisResult), new object[] { filePath, result, data });
                 return;
             }
 
-            UpdateTagsForm(fPath, data);
+            UpdateTagsForm(filePath, data);
 
             // Zero means success and needs no message.
             if (result == 0)
@@ -243,12 +242,12 @@ namespace FreeAllConverter
             else if (result != 1289 && result != 1288)
                 MessageBox.Show(GetTagsForm(), Strings.TagsServiceErrorMessage, Strings.AppTitle);
 
-            Log.Error(Resources2.ResourceIds.GetString(5334) + fPath + Resources2.ResourceIds.GetString(5380) + result);
+            Log.Error(Resources2.ResourceIds.GetString(5334) + filePath + Resources2.ResourceIds.GetString(5380) + result);
         }
 
-        private void UpdateTagsForm(String fPath, DictHelper data)
+        private void UpdateTagsForm(String filePath, DictHelper data)
         {
-            TagsInfo fi = FindTagsForFile(fPath);
+            TagsInfo fi = FindTagsForFile(filePath);
 
             if (fi != null && data != null)
             {
@@ -257,21 +256,21 @@ namespace FreeAllConverter
                 if (GetTagsFormAdvanced().Visible)
                     fi = new TagsInfo(fi);
 
-                ApplyRockIdTags(fPath, data, fi);
+                ApplyRockIdTags(filePath, data, fi);
             }
 
             // Closed even when no tags were found, so the modal dialog always ends.
-            if (tagsForm2 != null)
-                tagsForm2.CloseForm();
+            if (gettingTagsForm != null)
+                gettingTagsForm.CloseForm();
         }
 
-        private TagsInfo FindTagsForFile(String fPath)
+        private TagsInfo FindTagsForFile(String filePath)
         {
             foreach (ConversionItem ci in GetConversionItems(true))
             {
-                if (File.Exists(ci.OutFilePath) && fPath == ci.OutFilePath)
+                if (File.Exists(ci.OutFilePath) && filePath == ci.OutFilePath)
                     return ci.Info as TagsInfo;
-                else if (File.Exists(ci.InputFilePath) && fPath == ci.InputFilePath)
+                else if (File.Exists(ci.InputFilePath) && filePath == ci.InputFilePath)
                     return ci.Info as TagsInfo;
             }
             return null;
@@ -290,23 +289,21 @@ namespace FreeAllConverter
             return new ProxyOptions(strValue);
         }
 
-        private bool DownloadFile2(string fNameRemote, string fNameLocal, ProxyOptions ops = null)
+        private bool DownloadFile(string url, string fileName, ProxyOptions proxyOptions = null)
         {
             try
             {
-                using (WebClient wc = new WebClient())
+                using (WebClient client = new WebClient())
                 {
                     // Without proxy options (the default null) the download goes without a proxy.
-                    if (ops != null && !ops.IsEmpty())
+                    if (proxyOptions != null && !proxyOptions.IsEmpty())
                     {
-                        wc.Proxy = new WebProxy(ops.m_strAddress, ops.m_nPort);
+                        client.Proxy = new WebProxy(proxyOptions.m_strAddress, proxyOptions.m_nPort);
 
-                        NetworkCredential nc = new NetworkCredential("<PROXY_USER>", "<PROXY_PASSWORD>");
-
-                        wc.Proxy.Credentials = nc;
+                        client.Proxy.Credentials = new NetworkCredential("<PROXY_USER>", "<PROXY_PASSWORD>");
                     }
 
-                    wc.DownloadFile(fNameRemote, fNameLocal);
+                    client.DownloadFile(url, fileName);
                 }
 
                 return true;

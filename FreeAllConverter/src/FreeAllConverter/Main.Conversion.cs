@@ -75,10 +75,10 @@ namespace FreeAllConverter
 
 			UpdateTotalDuration();
 
-			if (fileDropZone.Initialized)
+			if (layoutAdjuster.Initialized)
 			{
 				// A single "*" category means presets are not grouped.
-				fileDropZone.ArrangeControls(Presets.Categories.Count == 1 && Presets.Categories[0] == "*");
+				layoutAdjuster.ArrangeControls(Presets.Categories.Count == 1 && Presets.Categories[0] == "*");
 			}
 
 			CreateProgressForm().SetCaptionBase(getAppTitle(), true);
@@ -93,10 +93,10 @@ namespace FreeAllConverter
 			FillPresetList(categoryComboBox.SelectedIndex);
 			presetCombo.SelectedIndexChanged += OnPresetChanged;
 
-			if (fileDropZone.Initialized)
+			if (layoutAdjuster.Initialized)
 			{
-				fileDropZone.AdjustControlPositions(themeLoader.IsBorderless);
-				fileDropZone.AdjustOnDpiChange();
+				layoutAdjuster.AdjustControlPositions(themeLoader.IsBorderless);
+				layoutAdjuster.AdjustOnDpiChange();
 			}
 
 			if (Log.IsTraceEnabled)
@@ -110,7 +110,7 @@ namespace FreeAllConverter
 			// culture.
 			if (fileList.Items.Count > 0)
 			{
-				OnRefreshTick(fileList, new System.EventArgs());
+				OnFileListSelectionChanged(fileList, new System.EventArgs());
 			}
 		}
 
@@ -159,11 +159,11 @@ namespace FreeAllConverter
 			this.presetCombo.AdjustTheme();
 			// The window theme is applied both before and after SetTheme.
 			ApplyWindowTheme(true);
-			isClosing = !m_bVisualStylesEnabled;
+			isClassicTheme = !m_bVisualStylesEnabled;
 
-			if (fileDropZone.Initialized)
+			if (layoutAdjuster.Initialized)
 			{
-				fileDropZone.Adjust(themeLoader.IsBorderless, true);
+				layoutAdjuster.Adjust(themeLoader.IsBorderless, true);
 			}
 			SetTheme(false);
 			ApplyWindowTheme(true);
@@ -185,9 +185,9 @@ namespace FreeAllConverter
 
 			themeLoader.Load(themeFolderPath);
 
-			if (fileDropZone.Initialized)
+			if (layoutAdjuster.Initialized)
 			{
-				fileDropZone.Adjust(themeLoader.IsBorderless, true);
+				layoutAdjuster.Adjust(themeLoader.IsBorderless, true);
 			}
 
 			SetTheme(true);
@@ -248,7 +248,7 @@ namespace FreeAllConverter
 
 		#endregion
 
-		private bool IsCurrentCategory()
+		private bool IsAudioCategory()
 		{
 			return SelectedPreset.Category == "Audio Files";
 		}

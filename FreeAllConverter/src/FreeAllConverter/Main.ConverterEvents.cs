@@ -120,9 +120,9 @@ namespace FreeAllConverter
             var state = e.UserState as ProgressState;
             int index;
 
-            // The trailing anchor row is not a file, so it is left out of the count of items being
+            // The trailing total row is not a file, so it is left out of the count of items being
             // converted.
-            if (fileList.Items.Contains(anchorItem))
+            if (fileList.Items.Contains(totalRow))
                 index = fileList.Items.Count - 1;
             else
                 index = fileList.Items.Count;

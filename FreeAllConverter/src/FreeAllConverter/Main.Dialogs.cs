@@ -19,7 +19,7 @@ namespace FreeAllConverter
     public sealed partial class Main : DvsMain
     {
 #region events
-        void OnFileListChanged(object sender, EventArgs e)
+        void MoveSelectedItemsDown(object sender, EventArgs e)
         {
             int count = fileList.SelectedIndices.Count;
             // The last selected index is checked because SelectedIndices is in ascending order, so
@@ -57,13 +57,13 @@ namespace FreeAllConverter
             fileList.EndUpdate();
         }
 
-        void OnTimerTick(object sender, EventArgs e)
+        void OnCloseTimerTick(object sender, EventArgs e)
         {
             // Accumulates the timer's Interval in milliseconds per tick; for example a 500 ms
-            // interval and a progressValue of 3000 close the form on the seventh tick, when the
+            // interval and a closeDelay of 3000 close the form on the seventh tick, when the
             // total reaches 3500.
-            elapsedTicks += (sender as Timer).Interval;
-            if (elapsedTicks > progressValue)
+            elapsedTime += (sender as Timer).Interval;
+            if (elapsedTime > closeDelay)
                 Close();
         }
 
@@ -115,13 +115,13 @@ namespace FreeAllConverter
                 Log.Debug(Resources2.ResourceIds.GetString(5148));
         }
 
-        void OnOutputExtensionChanged(object sender, EventArgs e)
+        void OnNameFormatClick(object sender, EventArgs e)
         {
             GetNameFormatForm().Extension = GetPresetExtension();
             GetNameFormatForm().ShowDialog(this);
         }
 
-        void OnAutoTagClick(object sender, EventArgs e)
+        void OnEditTagsClick(object sender, EventArgs e)
         {
             IList<ConversionInfo> infos = GetConversionInfos(true);
 
@@ -142,17 +142,17 @@ namespace FreeAllConverter
 
         void UpdateMenuState(bool visible)
         {
-            contextMenuItem.Visible = visible;
+            playMenuItem.Visible = visible;
 
             if (fileList.SelectedItems.Count > 0 && AudioFormat.IsPlayable(fileList.SelectedItems[0].Text))
             {
                 if (audioPlayer.IsOpen)
-                    contextMenuItem.Text = (string)GetStopText();
+                    playMenuItem.Text = (string)GetStopText();
                 else
-                    contextMenuItem.Text = (string)GetPlayText();
+                    playMenuItem.Text = (string)GetPlayText();
             }
             else
-                contextMenuItem.Text = (string)GetOpenInExternalPlayerText();
+                playMenuItem.Text = (string)GetOpenInExternalPlayerText();
 
             menuSeparator.Visible = visible;
         }
@@ -161,7 +161,7 @@ namespace FreeAllConverter
         /// Fills the audio track menu for the selected conversion item
         /// </summary>
         /// <param name="enable">true to fill the menu; if false the menu is only cleared</param>
-        void BuildAutoFillMenu(bool enable)
+        void BuildAudioTrackMenu(bool enable)
         {
             audioTrackMenu.DropDownItems.Clear();
 
@@ -189,7 +189,7 @@ namespace FreeAllConverter
             foreach (TrackSet.BasicTrackInfo track in set.Tracks)
             {
                 audioTrackMenu.DropDownItems.Add(
-                    track.Name, null, OnAudioTrackMenuOpening
+                    track.Name, null, OnAudioTrackClick
                 ).Tag = track.InternalIndex;
             }
 

@@ -22,8 +22,8 @@ namespace FreeAllConverter
 			StringBuilder stringBuilder = new StringBuilder();
 			for (int index = 0; index < count; index++)
 			{
-				// The anchor item is not a queued file, so it is left out of the exported list.
-				if (fileList.Items[index] == anchorItem)
+				// The total row is not a queued file, so it is left out of the exported list.
+				if (fileList.Items[index] == totalRow)
 				{
 					continue;
 				}
@@ -41,7 +41,7 @@ namespace FreeAllConverter
 			{
 				return;
 			}
-			RefreshSelectedItems(sender, e);
+			ClearList(sender, e);
 			StringBuilder stringBuilder = new StringBuilder();
 			TextReader textReader = new StreamReader(openDialog.FileName);
 			string text = textReader.ReadLine();
@@ -214,7 +214,7 @@ namespace FreeAllConverter
 			{
 				this.fileList.EnsureVisible(this.fileList.Items.Count - 1);
 			}
-			fileDropZone.ApplyColumnLayout();
+			layoutAdjuster.ApplyColumnLayout();
 			UpdateButtons();
 		}
 
@@ -225,7 +225,7 @@ namespace FreeAllConverter
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void MoveSelectedItems(object sender, EventArgs e)
+		private void MoveSelectedItemsUp(object sender, EventArgs e)
 		{
 			fileList.BeginUpdate();
 			// Nothing moves if the first selected entry is already at the top. EndUpdate has to

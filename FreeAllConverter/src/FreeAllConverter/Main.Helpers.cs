@@ -93,9 +93,9 @@ namespace FreeAllConverter
 			((Control)control).ResumeLayout();
 		}
 
-		internal static void SetLockState(object dropZone, bool locked)
+		internal static void SetLockState(object adjuster, bool locked)
 		{
-			((FileDropZone)dropZone).ArrangeControls(locked);
+			((LayoutAdjuster)adjuster).ArrangeControls(locked);
 		}
 
 		internal static object GetConversionProgressText()
@@ -103,9 +103,9 @@ namespace FreeAllConverter
 			return CommonData.ConversionProgress;
 		}
 
-		internal static void SetProgressVisible(object dropZone, bool visible)
+		internal static void SetProgressVisible(object adjuster, bool visible)
 		{
-			((FileDropZone)dropZone).AdjustControlPositions(visible);
+			((LayoutAdjuster)adjuster).AdjustControlPositions(visible);
 		}
 
 		internal static void SetListViewBorderStyle(object listView, BorderStyle style)

@@ -369,9 +369,9 @@ namespace FreeAllConverter
             ((Control)e).PerformLayout();
         }
 
-        #region Nested type: FileDropZone
+        #region Nested type: LayoutAdjuster
 
-        private partial class FileDropZone : DVDVideoSoft.Utils.LayoutAdjusterBase
+        private partial class LayoutAdjuster : DVDVideoSoft.Utils.LayoutAdjusterBase
         {
             private object host;
             private bool lastThemeValue;
@@ -395,7 +395,7 @@ namespace FreeAllConverter
                 initialLocations[(string)GetControlName(main.outputFolderBox)] = GetLocation(main.outputFolderBox);
                 initialLocations[(string)GetControlName(main.presetCombo)] = GetLocation(main.presetCombo);
                 initialDimensionsWidth[(string)GetControlName(main.presetCombo)] = GetControlWidth(main.presetCombo);
-                initialLocations[(string)GetControlName(main.settingsButton)] = GetLocation(main.settingsButton);
+                initialLocations[(string)GetControlName(main.editPresetsButton)] = GetLocation(main.editPresetsButton);
                 initialLocations[(string)GetControlName(main.categoryComboBox)] = GetLocation(main.categoryComboBox);
                 initialDimensionsHeight[(string)GetControlName(main.categoryComboBox)] = GetControlHeight(main.categoryComboBox);
             }
@@ -470,10 +470,10 @@ namespace FreeAllConverter
                 // once it is moved down 3 px on the next line. Example: combo Y 10 and height 24
                 // give a bottom of 34. With button Y 12, the height is 34 - 12 - 3 = 19 and the
                 // top becomes 15, so the button still ends at 34.
-                SetControlHeight(main.settingsButton, initialLocations[(string)GetControlName(main.categoryComboBox)].Y + initialDimensionsHeight[(string)GetControlName(main.categoryComboBox)] - initialLocations[(string)GetControlName(main.settingsButton)].Y - 3);
+                SetControlHeight(main.editPresetsButton, initialLocations[(string)GetControlName(main.categoryComboBox)].Y + initialDimensionsHeight[(string)GetControlName(main.categoryComboBox)] - initialLocations[(string)GetControlName(main.editPresetsButton)].Y - 3);
                 // This must use the same 3 px as the height formula above, or the bottom edges
                 // drift apart.
-                SetTop(main.settingsButton, initialLocations[(string)GetControlName(main.settingsButton)].Y + 3);
+                SetTop(main.editPresetsButton, initialLocations[(string)GetControlName(main.editPresetsButton)].Y + 3);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]

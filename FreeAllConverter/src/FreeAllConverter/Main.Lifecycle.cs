@@ -18,7 +18,7 @@ namespace FreeAllConverter
 {
   public sealed partial class Main : DvsMain  
   {
-    private void OnLoad(object sender, EventArgs e)
+    private void OnMainShown(object sender, EventArgs e)
     {
       if (Log.IsTraceEnabled)
       {
@@ -58,9 +58,9 @@ namespace FreeAllConverter
       }
       isConfigured = false;
 
-      if (!fileDropZone.Initialized)
+      if (!layoutAdjuster.Initialized)
       {
-        fileDropZone.Init(this);
+        layoutAdjuster.Init(this);
       }
 
       List<string> arguments;
@@ -99,7 +99,7 @@ namespace FreeAllConverter
       {
         fileList.Items[fileList.Items.Count - 1].Checked = true;
       }
-      fileDropZone.ApplyColumnLayout();
+      layoutAdjuster.ApplyColumnLayout();
 
       // Conversion starts at once only when startup mode is on and "-start" was given.
       if (GetProvider().get<bool>(Defs.PN.StartupProcessingMode.ToString(), false) & processDelayedCommand)
@@ -119,7 +119,7 @@ namespace FreeAllConverter
       foreach (ListViewItem t in fileList.Items)
       {
         var task = t.Tag as ConversionItem;
-        CollectArtworkPaths(task);
+        DeleteTemporaryArtworks(task);
       }
       if (GetProvider() != null)
       {

@@ -40,7 +40,7 @@ namespace FreeAllConverter
         private NameFormatForm nameFormatForm;
         private TagsFormAdvanced tagsFormAdvanced;
         private TagsForm tagsForm;
-        private GettingTagsForm tagsForm2;
+        private GettingTagsForm gettingTagsForm;
 
         private IPresetEditor presetEditor;
 
@@ -54,18 +54,18 @@ namespace FreeAllConverter
 
         private int currentItemIndex = 0;
 
-        private FileDropZone fileDropZone;
+        private LayoutAdjuster layoutAdjuster;
         ToolTip toolTip = new ToolTip();
 
         bool isConverterPending;
-        int progressValue;
-        int elapsedTicks;
-        bool isLoadingTheme;
-        bool isClosing;
+        int closeDelay;
+        int elapsedTime;
+        bool presetsReloadTried;
+        bool isClassicTheme;
         int selectedIndex;
 
         IList<Control> relocatedControlsCache;
-        ListViewItem anchorItem;
+        ListViewItem totalRow;
 
         System.ComponentModel.IContainer components;
         TextBox outputFolderBox;
@@ -86,11 +86,11 @@ namespace FreeAllConverter
         ContextMenuStrip itemsContextMenu;
         ToolStripMenuItem removeMenuItem;
         ToolStripMenuItem openFilesMenuItem;
-        ToolStripMenuItem deleteMenuItem;
-        ToolStripMenuItem convertMenuItem;
+        ToolStripMenuItem clearListMenuItem;
+        ToolStripMenuItem editTagsMenuItem;
         ToolStripSeparator menuSeparatorOne;
         ToolStripSeparator menuSeparatorTwo;
-        ToolStripMenuItem selectAllMenuItem;
+        ToolStripMenuItem exportListMenuItem;
         SaveFileDialog saveDialog;
         ToolStripMenuItem languageMenuItem;
         OpenFileDialog openDialog;
@@ -98,17 +98,17 @@ namespace FreeAllConverter
         ToolStripMenuItem audioTrackMenu;
         ComboBox categoryComboBox;
         DoubleCombo presetCombo;
-        Button settingsButton;
+        Button editPresetsButton;
         Button addFilesButton;
-        Button clearListButton;
-        Timer refreshTimer;
+        Button downButton;
+        Timer closeTimer;
         Button browseOutputButton;
         Label hintLabel;
         Label infoLabel;
         ToolStripMenuItem fileMenuItem;
         ToolTip helpToolTip;
-        Timer refreshTimer2;
-        ToolStripMenuItem contextMenuItem;
+        Timer selectionTimer;
+        ToolStripMenuItem playMenuItem;
         ToolStripSeparator menuSeparatorFour;
         ToolStripSeparator menuSeparator;
         ToolStripMenuItem viewMenuItem;
@@ -121,16 +121,15 @@ namespace FreeAllConverter
         // Created by InitializeComponent under these names.
         OpenFileDialog addFilesDialog;
         ContextMenuStrip fileListMenu;
-        ToolStripMenuItem clearStateMenuItem, openFolderMenuItem, actionMenuItem, updateMenuItem, importMenuItem, logMenuItem, extraMenuItem;
-        ToolStripSeparator separator1, separator2, separator3, separator4, separator5;
-        Button extraButton, actionButton, updateButton, resetButton, convertButton, autoTagButton, extensionButton;
+        ToolStripMenuItem addFilesMenuItem, openFolderMenuItem, selectAllMenuItem, importMenuItem, reportLogMenuItem, extraMenuItem;
+        Button openOutputFolderButton, optionsButton, convertButton, editTagsButton, nameFormatButton;
         Label topLine, captionLabel, bottomLine, outputFolderLabel;
-        ColumnHeader columnHeader1, columnHeader2;
+        ColumnHeader durationColumn;
 
         public Main()
         {
             InitializeComponent();
-            fileDropZone = new FileDropZone();
+            layoutAdjuster = new LayoutAdjuster();
             Init(true);
         }
 
@@ -197,10 +196,10 @@ namespace FreeAllConverter
             }
 
             isConverterPending = true;
-            anchorItem = new ListViewItem();
-            anchorItem.ForeColor = Color.FromArgb(176, 176, 176);
-            anchorItem.Font = new Font("Cursor", 8, FontStyle.Bold);
-            anchorItem.SubItems.Add(Resources2.ResourceIds.GetString(210));
+            totalRow = new ListViewItem();
+            totalRow.ForeColor = Color.FromArgb(176, 176, 176);
+            totalRow.Font = new Font("Cursor", 8, FontStyle.Bold);
+            totalRow.SubItems.Add(Resources2.ResourceIds.GetString(210));
 
             Log.Debug(Resources2.ResourceIds.GetString(222));
             isConfigured = true;
@@ -301,15 +300,15 @@ namespace FreeAllConverter
                 fileList.Columns[1].Width = (int)((int)graphics.MeasureString(Resources2.ResourceIds.GetString(440), fileList.Font).Width * 1.3);
             fileList.Columns[0].Width = fileList.Width - fileList.Columns[1].Width - 4;
 
-            // Init runs only on a drop zone not yet initialised, and Adjust below runs only on one
-            // that is.
-            if (!fileDropZone.Initialized)
-                fileDropZone.Init(this);
+            // Init runs only on a layout adjuster not yet initialised, and Adjust below runs only on
+            // one that is.
+            if (!layoutAdjuster.Initialized)
+                layoutAdjuster.Init(this);
 
             locMgr.ApplyCultureForAll(null);
 
-            if (fileDropZone.Initialized)
-                fileDropZone.Adjust(themeLoader.IsBorderless, true);
+            if (layoutAdjuster.Initialized)
+                layoutAdjuster.Adjust(themeLoader.IsBorderless, true);
 
             // The default theme is tried only when the stored theme failed to load. SetTheme runs
             // when either one loads, while ApplyWindowTheme below always runs.
@@ -317,7 +316,7 @@ namespace FreeAllConverter
                 SetTheme(true);
 
             ApplyWindowTheme(true);
-            InitializeView2();
+            InitializeCategories();
 
             if (CreateProgressForm() != null)
             {
