@@ -30,7 +30,6 @@ namespace FreeAllConverter
             {
                 // The stored widths are keyed by the column's ToString() text, so that key must
                 // already be in initialDimensionsWidth or the lookup throws.
-                var main = (Main)host;
                 var column = GetColumnHeader(GetColumns(main.fileList), 0);
                 int itemCount = GetItemCount(GetItems(main.fileList));
                 // An empty list has no row 0 to measure, so it always takes the full-width branch.
@@ -61,8 +60,7 @@ namespace FreeAllConverter
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void ArrangeControls(bool hideCategory)
             {
-                var main = (Main)host;
-                string name = (string)GetControlName(main.presetCombo);
+                string name = GetControlName(main.presetCombo);
 
                 // This undoes any earlier hide. For example, with an initial X of 200 and a
                 // current X of 120, the shift is 80, so a width of 300 goes back to 220 and the
@@ -101,129 +99,129 @@ namespace FreeAllConverter
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object GetControlName(object e)
+            internal static string GetControlName(object control)
             {
-                return ((Control)e).Name;
+                return ((Control)control).Name;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static int GetControlWidth(object e)
+            internal static int GetControlWidth(object control)
             {
-                return ((Control)e).Width;
+                return ((Control)control).Width;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object GetColumns(object e)
+            internal static object GetColumns(object listView)
             {
-                return ((ListView)e).Columns;
+                return ((ListView)listView).Columns;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object GetColumnHeader(object e, int o)
+            internal static object GetColumnHeader(object columns, int index)
             {
-                return ((ListView.ColumnHeaderCollection)e)[o];
+                return ((ListView.ColumnHeaderCollection)columns)[index];
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static int GetColumnHeaderWidth(object e)
+            internal static int GetColumnHeaderWidth(object column)
             {
-                return ((ColumnHeader)e).Width;
+                return ((ColumnHeader)column).Width;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static Point GetLocation(object e)
+            internal static Point GetLocation(object control)
             {
-                return ((Control)e).Location;
+                return ((Control)control).Location;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static int GetControlHeight(object e)
+            internal static int GetControlHeight(object control)
             {
-                return ((Control)e).Height;
+                return ((Control)control).Height;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void SetLocation(object e, Point o)
+            internal static void SetLocation(object control, Point location)
             {
-                ((Control)e).Location = o;
+                ((Control)control).Location = location;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void SetControlWidth(object e, int o)
+            internal static void SetControlWidth(object control, int width)
             {
-                ((Control)e).Width = o;
+                ((Control)control).Width = width;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object GetBackgroundImage(object e)
+            internal static object GetBackgroundImage(object control)
             {
-                return ((Control)e).BackgroundImage;
+                return ((Control)control).BackgroundImage;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void RefreshControl(object e)
+            internal static void RefreshControl(object control)
             {
-                ((Control)e).Refresh();
+                ((Control)control).Refresh();
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void SetTop(object e, int o)
+            internal static void SetTop(object control, int top)
             {
-                ((Control)e).Top = o;
+                ((Control)control).Top = top;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void SetControlHeight(object e, int o)
+            internal static void SetControlHeight(object control, int height)
             {
-                ((Control)e).Height = o;
+                ((Control)control).Height = height;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object GetItems(object e)
+            internal static object GetItems(object listView)
             {
-                return ((ListView)e).Items;
+                return ((ListView)listView).Items;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static int GetItemCount(object e)
+            internal static int GetItemCount(object items)
             {
-                return ((ListView.ListViewItemCollection)e).Count;
+                return ((ListView.ListViewItemCollection)items).Count;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static object GetItem(object e, int o)
+            internal static object GetItem(object items, int index)
             {
-                return ((ListView.ListViewItemCollection)e)[o];
+                return ((ListView.ListViewItemCollection)items)[index];
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static Rectangle GetItemBounds(object e)
+            internal static Rectangle GetItemBounds(object item)
             {
-                return ((ListViewItem)e).Bounds;
+                return ((ListViewItem)item).Bounds;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void SetColumnHeaderWidth(object e, int o)
+            internal static void SetColumnHeaderWidth(object column, int width)
             {
-                ((ColumnHeader)e).Width = o;
+                ((ColumnHeader)column).Width = width;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static Size GetSize(object e)
+            internal static Size GetSize(object control)
             {
-                return ((Control)e).Size;
+                return ((Control)control).Size;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void SetSize(object e, Size o)
+            internal static void SetSize(object control, Size size)
             {
-                ((Control)e).Size = o;
+                ((Control)control).Size = size;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void SetVisible(object e, bool o)
+            internal static void SetVisible(object control, bool visible)
             {
-                ((Control)e).Visible = o;
+                ((Control)control).Visible = visible;
             }
         }
     }

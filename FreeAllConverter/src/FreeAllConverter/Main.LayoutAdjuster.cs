@@ -17,21 +17,21 @@ namespace FreeAllConverter
         /// the system default.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetWebClientProxy(object e, object o)
+        internal static void SetWebClientProxy(object client, object proxy)
         {
-            ((WebClient)e).Proxy = (IWebProxy)o;
+            ((WebClient)client).Proxy = (IWebProxy)proxy;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetWebClientProxy(object e)
+        internal static object GetWebClientProxy(object client)
         {
-            return ((WebClient)e).Proxy;
+            return ((WebClient)client).Proxy;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetProxyCredentials(object e, object o)
+        internal static void SetProxyCredentials(object proxy, object credentials)
         {
-            ((IWebProxy)e).Credentials = (ICredentials)o;
+            ((IWebProxy)proxy).Credentials = (ICredentials)credentials;
         }
 
         /// <summary>
@@ -39,101 +39,101 @@ namespace FreeAllConverter
         /// existing file at the target path.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void DownloadToFile(object e, object o, object q)
+        internal static void DownloadToFile(object client, object url, object fileName)
         {
-            ((WebClient)e).DownloadFile((string)o, (string)q);
+            ((WebClient)client).DownloadFile((string)url, (string)fileName);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static DateTime ParseDateTime(object e)
+        internal static DateTime ParseDateTime(object text)
         {
             // Convert.ToDateTime parses with the current culture. A null string gives
             // DateTime.MinValue, and text it cannot read throws FormatException.
-            return Convert.ToDateTime((string)e);
+            return Convert.ToDateTime((string)text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SuspendControlLayout(object e)
+        internal static void SuspendControlLayout(object control)
         {
-            ((Control)e).SuspendLayout();
+            ((Control)control).SuspendLayout();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetOpenFileMultiselect(object e, bool o)
+        internal static void SetOpenFileMultiselect(object dialog, bool multiselect)
         {
-            ((OpenFileDialog)e).Multiselect = o;
+            ((OpenFileDialog)dialog).Multiselect = multiselect;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetRestoreDirectory(object e, bool o)
+        internal static void SetRestoreDirectory(object dialog, bool restore)
         {
-            ((FileDialog)e).RestoreDirectory = o;
+            ((FileDialog)dialog).RestoreDirectory = restore;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddToolStripItems(object e, object o)
+        internal static void AddToolStripItems(object items, object newItems)
         {
-            ((ToolStripItemCollection)e).AddRange((ToolStripItem[])o);
+            ((ToolStripItemCollection)items).AddRange((ToolStripItem[])newItems);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetControlName(object e, object o)
+        internal static void SetControlName(object control, object name)
         {
-            ((Control)e).Name = (string)o;
+            ((Control)control).Name = (string)name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ApplyLocalizedResources(object e, object o, object q)
+        internal static void ApplyLocalizedResources(object resources, object component, object name)
         {
-            ((System.ComponentModel.ComponentResourceManager)e).ApplyResources(o, (string)q);
+            ((System.ComponentModel.ComponentResourceManager)resources).ApplyResources(component, (string)name);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddOpeningHandler(object e, object o)
+        internal static void AddOpeningHandler(object menu, object handler)
         {
-            ((ToolStripDropDown)e).Opening += (System.ComponentModel.CancelEventHandler)o;
+            ((ToolStripDropDown)menu).Opening += (System.ComponentModel.CancelEventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetToolStripItemName(object e, object o)
+        internal static void SetToolStripItemName(object item, object name)
         {
-            ((ToolStripItem)e).Name = (string)o;
+            ((ToolStripItem)item).Name = (string)name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddToolStripItemClickHandler(object e, object o)
+        internal static void AddToolStripItemClickHandler(object item, object handler)
         {
-            ((ToolStripItem)e).Click += (System.EventHandler)o;
+            ((ToolStripItem)item).Click += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetDefaultExtension(object e, object o)
+        internal static void SetDefaultExtension(object dialog, object extension)
         {
-            ((FileDialog)e).DefaultExt = (string)o;
+            ((FileDialog)dialog).DefaultExt = (string)extension;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddTimerTickHandler(object e, object o)
+        internal static void AddTimerTickHandler(object timer, object handler)
         {
-            ((System.Windows.Forms.Timer)e).Tick += (System.EventHandler)o;
+            ((System.Windows.Forms.Timer)timer).Tick += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetControlToolTip(object e, object o, object q)
+        internal static void SetControlToolTip(object toolTip, object control, object text)
         {
-            ((ToolTip)e).SetToolTip((Control)o, (string)q);
+            ((ToolTip)toolTip).SetToolTip((Control)control, (string)text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetUseVisualStyleBackColor(object e, bool o)
+        internal static void SetUseVisualStyleBackColor(object button, bool use)
         {
-            ((ButtonBase)e).UseVisualStyleBackColor = o;
+            ((ButtonBase)button).UseVisualStyleBackColor = use;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddControlClickHandler(object e, object o)
+        internal static void AddControlClickHandler(object control, object handler)
         {
-            ((Control)e).Click += (System.EventHandler)o;
+            ((Control)control).Click += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -145,39 +145,39 @@ namespace FreeAllConverter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetControlBackColor(object e, Color o)
+        internal static void SetControlBackColor(object control, Color color)
         {
-            ((Control)e).BackColor = o;
+            ((Control)control).BackColor = color;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetComboBoxDrawMode(object e, DrawMode o)
+        internal static void SetComboBoxDrawMode(object comboBox, DrawMode mode)
         {
-            ((ComboBox)e).DrawMode = o;
+            ((ComboBox)comboBox).DrawMode = mode;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetComboBoxDropDownStyle(object e, ComboBoxStyle o)
+        internal static void SetComboBoxDropDownStyle(object comboBox, ComboBoxStyle style)
         {
-            ((ComboBox)e).DropDownStyle = o;
+            ((ComboBox)comboBox).DropDownStyle = style;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFormattingEnabled(object e, bool o)
+        internal static void SetFormattingEnabled(object control, bool enabled)
         {
-            ((ListControl)e).FormattingEnabled = o;
+            ((ListControl)control).FormattingEnabled = enabled;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetControlTag(object e, object o)
+        internal static void SetControlTag(object control, object tag)
         {
-            ((Control)e).Tag = o;
+            ((Control)control).Tag = tag;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddComboBoxSelectionChangeHandler(object e, object o)
+        internal static void AddComboBoxSelectionChangeHandler(object comboBox, object handler)
         {
-            ((ComboBox)e).SelectionChangeCommitted += (System.EventHandler)o;
+            ((ComboBox)comboBox).SelectionChangeCommitted += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -189,75 +189,75 @@ namespace FreeAllConverter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetAllowDrop(object e, bool o)
+        internal static void SetAllowDrop(object control, bool allow)
         {
-            ((Control)e).AllowDrop = o;
+            ((Control)control).AllowDrop = allow;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddColumnHeaders(object e, object o)
+        internal static void AddColumnHeaders(object columns, object headers)
         {
-            ((ListView.ColumnHeaderCollection)e).AddRange((ColumnHeader[])o);
+            ((ListView.ColumnHeaderCollection)columns).AddRange((ColumnHeader[])headers);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetContextMenuStrip(object e, object o)
+        internal static void SetContextMenuStrip(object control, object menu)
         {
-            ((Control)e).ContextMenuStrip = (ContextMenuStrip)o;
+            ((Control)control).ContextMenuStrip = (ContextMenuStrip)menu;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFullRowSelect(object e, bool o)
+        internal static void SetFullRowSelect(object listView, bool fullRow)
         {
-            ((ListView)e).FullRowSelect = o;
+            ((ListView)listView).FullRowSelect = fullRow;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetListViewHeaderStyle(object e, ColumnHeaderStyle o)
+        internal static void SetListViewHeaderStyle(object listView, ColumnHeaderStyle style)
         {
-            ((ListView)e).HeaderStyle = o;
+            ((ListView)listView).HeaderStyle = style;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHideSelection(object e, bool o)
+        internal static void SetHideSelection(object listView, bool hide)
         {
-            ((ListView)e).HideSelection = o;
+            ((ListView)listView).HideSelection = hide;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetUseCompatibleStateImageBehavior(object e, bool o)
+        internal static void SetUseCompatibleStateImageBehavior(object listView, bool use)
         {
-            ((ListView)e).UseCompatibleStateImageBehavior = o;
+            ((ListView)listView).UseCompatibleStateImageBehavior = use;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetListViewView(object e, View o)
+        internal static void SetListViewView(object listView, View view)
         {
-            ((ListView)e).View = o;
+            ((ListView)listView).View = view;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddSelectedIndexChangedHandler(object e, object o)
+        internal static void AddSelectedIndexChangedHandler(object listView, object handler)
         {
-            ((ListView)e).SelectedIndexChanged += (System.EventHandler)o;
+            ((ListView)listView).SelectedIndexChanged += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddDragDropHandler(object e, object o)
+        internal static void AddDragDropHandler(object control, object handler)
         {
-            ((Control)e).DragDrop += (DragEventHandler)o;
+            ((Control)control).DragDrop += (DragEventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddDragEnterHandler(object e, object o)
+        internal static void AddDragEnterHandler(object control, object handler)
         {
-            ((Control)e).DragEnter += (DragEventHandler)o;
+            ((Control)control).DragEnter += (DragEventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddMouseUpHandler(object e, object o)
+        internal static void AddMouseUpHandler(object control, object handler)
         {
-            ((Control)e).MouseUp += (MouseEventHandler)o;
+            ((Control)control).MouseUp += (MouseEventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -273,141 +273,138 @@ namespace FreeAllConverter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddLeaveHandler(object e, object o)
+        internal static void AddLeaveHandler(object control, object handler)
         {
-            ((Control)e).Leave += (System.EventHandler)o;
+            ((Control)control).Leave += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetTextBoxReadOnly(object e, bool o)
+        internal static void SetTextBoxReadOnly(object textBox, bool readOnly)
         {
-            ((TextBoxBase)e).ReadOnly = o;
+            ((TextBoxBase)textBox).ReadOnly = readOnly;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetAutoScaleMode(object e, AutoScaleMode o)
+        internal static void SetAutoScaleMode(object control, AutoScaleMode mode)
         {
-            ((ContainerControl)e).AutoScaleMode = o;
+            ((ContainerControl)control).AutoScaleMode = mode;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetControls(object e)
+        internal static object GetControls(object control)
         {
             // Returned as object so it can be passed straight to AddControlToCollection.
-            return ((Control)e).Controls;
+            return ((Control)control).Controls;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddControlToCollection(object e, object o)
+        internal static void AddControlToCollection(object controls, object control)
         {
-            ((Control.ControlCollection)e).Add((Control)o);
+            ((Control.ControlCollection)controls).Add((Control)control);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFormBorderStyle(object e, FormBorderStyle o)
+        internal static void SetFormBorderStyle(object form, FormBorderStyle style)
         {
-            ((Form)e).FormBorderStyle = o;
+            ((Form)form).FormBorderStyle = style;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetMaximizeBox(object e, bool o)
+        internal static void SetMaximizeBox(object form, bool maximizeBox)
         {
-            ((Form)e).MaximizeBox = o;
+            ((Form)form).MaximizeBox = maximizeBox;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFormName(object e, object o)
+        internal static void SetFormName(object form, object name)
         {
-            ((Control)e).Name = (string)o;
+            ((Control)form).Name = (string)name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddFormActivatedHandler(object e, object o)
+        internal static void AddFormActivatedHandler(object form, object handler)
         {
-            ((Form)e).Activated += (System.EventHandler)o;
+            ((Form)form).Activated += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddFormLoadHandler(object e, object o)
+        internal static void AddFormLoadHandler(object form, object handler)
         {
-            ((Form)e).Load += (System.EventHandler)o;
+            ((Form)form).Load += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddFormShownHandler(object e, object o)
+        internal static void AddFormShownHandler(object form, object handler)
         {
-            ((Form)e).Shown += (System.EventHandler)o;
+            ((Form)form).Shown += (System.EventHandler)handler;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddHelpRequestedHandler(object e, object o)
+        internal static void AddHelpRequestedHandler(object control, object handler)
         {
-            ((Control)e).HelpRequested += (HelpEventHandler)o;
+            ((Control)control).HelpRequested += (HelpEventHandler)handler;
         }
 
         /// <summary>
         /// Passing true also runs any layout that was deferred since SuspendLayout.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ResumeControlLayout(object e, bool o)
+        internal static void ResumeControlLayout(object control, bool performLayout)
         {
-            ((Control)e).ResumeLayout(o);
+            ((Control)control).ResumeLayout(performLayout);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ResumeControlLayoutCopy(object e, bool o)
+        internal static void ResumeControlLayoutCopy(object control, bool performLayout)
         {
-            ((Control)e).ResumeLayout(o);
+            ((Control)control).ResumeLayout(performLayout);
         }
 
         /// <summary>
         /// Forces an immediate layout pass, for use after ResumeLayout(false).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void PerformControlLayout(object e)
+        internal static void PerformControlLayout(object control)
         {
-            ((Control)e).PerformLayout();
+            ((Control)control).PerformLayout();
         }
 
         #region Nested type: LayoutAdjuster
 
         private partial class LayoutAdjuster : DVDVideoSoft.Utils.LayoutAdjusterBase
         {
-            private object host;
-            private bool lastThemeValue;
+            private Main main;
+            private bool lastBorderless;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public override void Init(Form e)
+            public override void Init(Form owner)
             {
-                // base.Init must run first, because it sets the form field that host is taken from
+                // base.Init must run first, because it sets the form field that main is taken from
                 // here.
-                base.Init(e);
-                // Init, AdjustControlPositions and Adjust all cast host back to Main. The adjuster
-                // is therefore only valid for a Main form.
-                host = form as Main;
-                Main main = (Main)host;
+                base.Init(owner);
+                // main is null for any other form, so the adjuster is only valid for a Main form.
+                main = form as Main;
                 // Baselines are keyed by control name. Control names must be set and unique before
                 // Init runs, or two controls would overwrite each other's entries.
-                initialDimensionsWidth[(string)GetControlName(main.outputFolderBox)] = GetControlWidth(main.outputFolderBox);
+                initialDimensionsWidth[GetControlName(main.outputFolderBox)] = GetControlWidth(main.outputFolderBox);
                 // The first file list column is keyed by its header's ToString() rather than a
                 // control name, so it sits in the same width table as the controls.
                 initialDimensionsWidth[GetColumnHeader(GetColumns(main.fileList), 0).ToString()] = GetColumnHeaderWidth(GetColumnHeader(GetColumns(main.fileList), 0));
-                initialLocations[(string)GetControlName(main.outputFolderBox)] = GetLocation(main.outputFolderBox);
-                initialLocations[(string)GetControlName(main.presetCombo)] = GetLocation(main.presetCombo);
-                initialDimensionsWidth[(string)GetControlName(main.presetCombo)] = GetControlWidth(main.presetCombo);
-                initialLocations[(string)GetControlName(main.editPresetsButton)] = GetLocation(main.editPresetsButton);
-                initialLocations[(string)GetControlName(main.categoryComboBox)] = GetLocation(main.categoryComboBox);
-                initialDimensionsHeight[(string)GetControlName(main.categoryComboBox)] = GetControlHeight(main.categoryComboBox);
+                initialLocations[GetControlName(main.outputFolderBox)] = GetLocation(main.outputFolderBox);
+                initialLocations[GetControlName(main.presetCombo)] = GetLocation(main.presetCombo);
+                initialDimensionsWidth[GetControlName(main.presetCombo)] = GetControlWidth(main.presetCombo);
+                initialLocations[GetControlName(main.editPresetsButton)] = GetLocation(main.editPresetsButton);
+                initialLocations[GetControlName(main.categoryComboBox)] = GetLocation(main.categoryComboBox);
+                initialDimensionsHeight[GetControlName(main.categoryComboBox)] = GetControlHeight(main.categoryComboBox);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void AdjustControlPositions(bool e)
+            public void AdjustControlPositions(bool borderless)
             {
-                Main main = (Main)host;
-                string boxName = (string)GetControlName(main.outputFolderBox);
+                string boxName = GetControlName(main.outputFolderBox);
                 // Always computed from the values stored in Init, never from current bounds, so
                 // repeated calls do not add up offsets.
-                if (e)
+                if (borderless)
                 {
                     // Moving right by 5 and shrinking by 5 keeps the right edge where it was.
                     // Example: X 100 and width 200 become X 105 and width 195, still ending at
@@ -417,7 +414,7 @@ namespace FreeAllConverter
                 }
                 else
                 {
-                    // Without visual styles, the box moves up 4 px and grows 4 px wider from the
+                    // With a border, the box moves up 4 px and grows 4 px wider from the
                     // same left edge. Example: X 100 and width 200 end at 304.
                     SetLocation(main.outputFolderBox, new Point(initialLocations[boxName].X, initialLocations[boxName].Y - 4));
                     SetControlWidth(main.outputFolderBox, initialDimensionsWidth[boxName] + 4);
@@ -425,32 +422,31 @@ namespace FreeAllConverter
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            protected override void AdjustOnThemeChange(bool e)
+            protected override void AdjustOnThemeChange(bool borderless)
             {
-                Main main = (Main)host;
                 // The list background is re-clipped only when the flag matches the one stored on
                 // the previous call. The stored flag starts false, so a first call with true skips
                 // this and only records the value.
-                if (e == lastThemeValue)
+                if (borderless == lastBorderless)
                 {
-                    if (e)
+                    if (borderless)
                     {
                         // The clip is cut from the form's background image at the list's own
                         // bounds, so the list appears to show the form behind it.
-                        main.fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(host), GetLocation(main.fileList).X, GetLocation(main.fileList).Y, GetControlWidth(main.fileList), GetControlHeight(main.fileList)));
+                        main.fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(main), GetLocation(main.fileList).X, GetLocation(main.fileList).Y, GetControlWidth(main.fileList), GetControlHeight(main.fileList)));
                     }
                     else
                     {
-                        // Without visual styles, the clip starts 2 px further left than in the
-                        // themed branch.
-                        main.fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(host), GetLocation(main.fileList).X - 2, GetLocation(main.fileList).Y, GetControlWidth(main.fileList), GetControlHeight(main.fileList)));
+                        // With a border, the clip starts 2 px further left than in the
+                        // borderless branch.
+                        main.fileList.SetBackground(DVDVideoSoft.Utils.GraphicsUtils.GetBitmapClip((Bitmap)GetBackgroundImage(main), GetLocation(main.fileList).X - 2, GetLocation(main.fileList).Y, GetControlWidth(main.fileList), GetControlHeight(main.fileList)));
                         // With no form background image, the list is repainted directly so it does
                         // not keep a stale image.
-                        if (GetBackgroundImage(host) == null)
+                        if (GetBackgroundImage(main) == null)
                             RefreshControl(main.fileList);
                     }
                 }
-                lastThemeValue = e;
+                lastBorderless = borderless;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -458,37 +454,36 @@ namespace FreeAllConverter
             {
                 // Only DPI strictly above 96 (100% scaling) changes anything. At exactly 96 the
                 // designer layout stays as it is.
-                if (!(((DVDVideoSoft.AppFx.LocalizableForm)host).dpiX > 96f))
+                if (!(main.dpiX > 96f))
                     return;
 
-                Main main = (Main)host;
                 // Fixed height at high DPI. The combo is then shifted 4 px down from its recorded
                 // top.
                 main.presetCombo.PreciseHeight = 30;
-                SetTop(main.presetCombo, initialLocations[(string)GetControlName(main.presetCombo)].Y + 4);
+                SetTop(main.presetCombo, initialLocations[GetControlName(main.presetCombo)].Y + 4);
                 // Sizes the button so its bottom edge matches the bottom of the category combo
                 // once it is moved down 3 px on the next line. Example: combo Y 10 and height 24
                 // give a bottom of 34. With button Y 12, the height is 34 - 12 - 3 = 19 and the
                 // top becomes 15, so the button still ends at 34.
-                SetControlHeight(main.editPresetsButton, initialLocations[(string)GetControlName(main.categoryComboBox)].Y + initialDimensionsHeight[(string)GetControlName(main.categoryComboBox)] - initialLocations[(string)GetControlName(main.editPresetsButton)].Y - 3);
+                SetControlHeight(main.editPresetsButton, initialLocations[GetControlName(main.categoryComboBox)].Y + initialDimensionsHeight[GetControlName(main.categoryComboBox)] - initialLocations[GetControlName(main.editPresetsButton)].Y - 3);
                 // This must use the same 3 px as the height formula above, or the bottom edges
                 // drift apart.
-                SetTop(main.editPresetsButton, initialLocations[(string)GetControlName(main.editPresetsButton)].Y + 3);
+                SetTop(main.editPresetsButton, initialLocations[GetControlName(main.editPresetsButton)].Y + 3);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public override void Adjust(bool e, bool o)
+            public override void Adjust(bool borderless, bool themeChanged)
             {
                 // Theme handling runs only when the second flag is set. Positions and DPI tweaks
                 // run on every call, after the theme step.
-                if (o)
+                if (themeChanged)
                 {
-                    ((Main)host).presetCombo.OnSystemThemeChanged(((Main)host).m_bVisualStylesEnabled);
+                    main.presetCombo.OnSystemThemeChanged(main.m_bVisualStylesEnabled);
                     // The combo is told the form's visual-style state first, then the list
                     // background is updated.
-                    AdjustOnThemeChange(e);
+                    AdjustOnThemeChange(borderless);
                 }
-                AdjustControlPositions(e);
+                AdjustControlPositions(borderless);
                 AdjustOnDpiChange();
             }
         }

@@ -259,7 +259,7 @@ namespace DVDVideoSoft.Utils
         public bool Initialized { get { return form != null; } }
 
         public virtual void Init(Form form) { this.form = form; }
-        protected virtual void AdjustOnThemeChange(bool visualStyles) { }
+        protected virtual void AdjustOnThemeChange(bool borderless) { }
         public virtual void AdjustOnDpiChange() { }
 
         public virtual void Adjust(bool borderless, bool themeChanged)
