@@ -94,12 +94,12 @@ namespace FreeAllConverter
                     Log.Error("AddItemToList(): error in duration retrieve (" + e + ")");
             }
 
-            string dateTime;
+            string durationText;
 
             if (duration == -1)
-                dateTime = "N/A";
+                durationText = "N/A";
             else
-                dateTime = new TimeSpan((long)(duration * Math.Pow(10, 7))).ToString().Substring(0, 8);
+                durationText = new TimeSpan((long)(duration * Math.Pow(10, 7))).ToString().Substring(0, 8);
 
             if (Log.IsInfoEnabled)
             {
@@ -119,7 +119,7 @@ namespace FreeAllConverter
                 item = fileList.Items.Add(sFileName);
 
             item.Name = sFileName;
-            item.SubItems.Add(dateTime);
+            item.SubItems.Add(durationText);
             GetNameFormatForm().Extension = GetPresetExtension();
 
             TrackSet audioTracks = InitializeConverter().GetAudioTracks() as TrackSet;

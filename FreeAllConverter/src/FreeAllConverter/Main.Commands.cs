@@ -90,20 +90,20 @@ namespace FreeAllConverter
 				Log.Debug(Resources2.ResourceIds.GetString(4182));
 			}
 
-			foreach (var xConvertItem in conversionItems)
+			foreach (var item in conversionItems)
 			{
 				logger.Remove(0, logger.Length);
 
-				logger.AppendFormat("Output file{0}", xConvertItem.OutFilePath);
+				logger.AppendFormat("Output file{0}", item.OutFilePath);
 
-				var xTrackSet = xConvertItem.TrackSet as TrackSet;
+				var trackSet = item.TrackSet as TrackSet;
 
-				if (xTrackSet != null)
+				if (trackSet != null)
 				{
 					// Track counts other than exactly one are logged, including zero.
-					if (xTrackSet.Tracks.Count > 1 || xTrackSet.Tracks.Count == 0)
+					if (trackSet.Tracks.Count > 1 || trackSet.Tracks.Count == 0)
 					{
-						logger.AppendFormat("Subtitle{0}", xTrackSet.Tracks.Count);
+						logger.AppendFormat("Subtitle{0}", trackSet.Tracks.Count);
 					}
 				}
 

@@ -212,24 +212,24 @@ namespace FreeAllConverter
 			if (nCategoryIndex == -1)
 				return;
 
-			int nRet = this.presetCombo.SelectedIndex;
+			int nPreviousIndex = this.presetCombo.SelectedIndex;
 
 			IList<Preset> presets = Presets.Presets;
 			List<Preset> presetsInCategory = new List<Preset>();
 			string category = Presets.Categories[nCategoryIndex];
 
-			foreach ( Preset pset in presets )
+			foreach ( Preset preset in presets )
 			{
-				if (!pset.Category.Equals(category))
+				if (!preset.Category.Equals(category))
 					continue;
-				presetsInCategory.Add(pset);
+				presetsInCategory.Add(preset);
 			}
 			this.presetCombo.SetItems(GuiLib.CreateCustomItemsList(presetsInCategory));
 
 			// The previous selection is tried first, then the saved index, then 0.
-			if (nRet < this.presetCombo.Items.Count && nRet != -1)
+			if (nPreviousIndex < this.presetCombo.Items.Count && nPreviousIndex != -1)
 			{
-				this.presetCombo.SelectedIndex = nRet;
+				this.presetCombo.SelectedIndex = nPreviousIndex;
 			}
 			else if (this.presetCombo.Items.Count > 0)
 			{
@@ -248,16 +248,16 @@ namespace FreeAllConverter
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private int FindCategoryIndex(string crnCat)
+		private int FindCategoryIndex(string category)
 		{
 			// Looks up the localized name because the combo stores display names, not category
 			// keys.
-			string cat = (string)resourceManager.GetObject(crnCat);
-			if (!string.IsNullOrEmpty(cat))
+			string localizedName = (string)resourceManager.GetObject(category);
+			if (!string.IsNullOrEmpty(localizedName))
 			{
-				crnCat = cat;
+				category = localizedName;
 			}
-			return this.categoryComboBox.Items.IndexOf(crnCat);
+			return this.categoryComboBox.Items.IndexOf(category);
 		}
 
 		#endregion

@@ -237,7 +237,7 @@ namespace FreeAllConverter
 
             // 1287 gets a "not found" message, 1288 and 1289 show nothing, any other nonzero code
             // a service error; every nonzero result is logged.
-            if (result == 1287)
+            if (result == RockIdHelper.NotFound)
                 MessageBox.Show(GetTagsForm(), Strings.TagsNotFoundMessage, Strings.AppTitle);
             else if (result != 1289 && result != 1288)
                 MessageBox.Show(GetTagsForm(), Strings.TagsServiceErrorMessage, Strings.AppTitle);

@@ -281,15 +281,15 @@ namespace FreeAllConverter
 				bCreateiTunesPlaylistEnabled = CheckItunesInstalled() && GetProvider().getInt(Defs.PN.CreateITunesPlaylist.ToString()) == 1;
 			}
 			catch { }
-			bool bCreateiTunesPlaylist_PN = false;
+			bool bPlaylistPropertyOn = false;
 			try
 			{
-				bCreateiTunesPlaylist_PN = FormattingFunctions.IsTrueValue(propman[iTunesPlaylistEnabled_PN]);
+				bPlaylistPropertyOn = FormattingFunctions.IsTrueValue(propman[iTunesPlaylistEnabled_PN]);
 			}
 			catch { }
 			// A playlist is made only when iTunes is installed, both settings are on and the
 			// output is MP3.
-			bCreateiTunesPlaylistEnabled &= bCreateiTunesPlaylist_PN;
+			bCreateiTunesPlaylistEnabled &= bPlaylistPropertyOn;
 			bCreateiTunesPlaylistEnabled &= bFormatMp3 || SelectedPreset.Extension.ToLower() == ".mp3";
 
 			progressDialog = CreateProgressForm();
@@ -431,23 +431,21 @@ namespace FreeAllConverter
 
 			if (isSelected)
 			{
-				foreach (var item in fileList.SelectedItems)
+				foreach (ListViewItem item in fileList.SelectedItems)
 				{
-					var l = (ListViewItem)item;
-					if (l.Tag != null)
+					if (item.Tag != null)
 					{
-						infos.Add((ConversionInfo)((ConversionItem)l.Tag).Info);
+						infos.Add((ConversionInfo)((ConversionItem)item.Tag).Info);
 					}
 				}
 			}
 			else
 			{
-				foreach (var item in fileList.Items)
+				foreach (ListViewItem item in fileList.Items)
 				{
-					var l = (ListViewItem)item;
-					if (l.Tag != null)
+					if (item.Tag != null)
 					{
-						infos.Add((ConversionInfo)((ConversionItem)l.Tag).Info);
+						infos.Add((ConversionInfo)((ConversionItem)item.Tag).Info);
 					}
 				}
 			}

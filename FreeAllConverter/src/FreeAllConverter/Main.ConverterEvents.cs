@@ -127,11 +127,11 @@ namespace FreeAllConverter
             else
                 index = fileList.Items.Count;
 
-            int cbProgress;
+            int slotParity;
 
             // Only the parity of the current item index is kept; when the extender is active each
             // file takes two consecutive item slots.
-            Math.DivRem(currentItemIndex, 2, out cbProgress);
+            Math.DivRem(currentItemIndex, 2, out slotParity);
 
             double realProgress = state.Value;
             // With the extender active, each slot covers half of one file's bar: even slots map
@@ -139,7 +139,7 @@ namespace FreeAllConverter
             // as 70.
             if (!state.IsTotal && AppExtenderNeeded())
             {
-                if (cbProgress == 0)
+                if (slotParity == 0)
                     realProgress = state.Value / 2.0;
                 else
                     realProgress = 50 + state.Value / 2.0;
@@ -179,7 +179,7 @@ namespace FreeAllConverter
             DvsMain.Log.Debug("OnConvertError :" + value);
             // A transcoder value of zero means no GPU acceleration, and the progress form is given
             // 0 in that case.
-            bool flag = (int) value != 0;
+            bool flag = value != DVDVideoSoft.VideoFileToIPOD_EXTERN.EGpuTranscoder.kGpu_None;
             CreateProgressForm().SetProperty(FormProgress.PropId.AccelerationPropId, flag ? (int) value : 0);
         }
 
@@ -274,11 +274,11 @@ namespace FreeAllConverter
 
             currentItemIndex = e.Value;
 
-            int cbProgress;
-            Math.DivRem(e.Value, 2, out cbProgress);
+            int slotParity;
+            Math.DivRem(e.Value, 2, out slotParity);
             // With the extender active, an odd slot continues the file begun in the previous even
             // slot, so its progress row is kept rather than replaced.
-            if (AppExtenderNeeded() && cbProgress != 0)
+            if (AppExtenderNeeded() && slotParity != 0)
                 return;
 
             // This drops the trailing "in progress" row added for the previous item before the row

@@ -147,12 +147,12 @@ namespace FreeAllConverter
             if (fileList.SelectedItems.Count > 0 && AudioFormat.IsPlayable(fileList.SelectedItems[0].Text))
             {
                 if (audioPlayer.IsOpen)
-                    playMenuItem.Text = (string)GetStopText();
+                    playMenuItem.Text = GetStopText();
                 else
-                    playMenuItem.Text = (string)GetPlayText();
+                    playMenuItem.Text = GetPlayText();
             }
             else
-                playMenuItem.Text = (string)GetOpenInExternalPlayerText();
+                playMenuItem.Text = GetOpenInExternalPlayerText();
 
             menuSeparator.Visible = visible;
         }
@@ -170,30 +170,30 @@ namespace FreeAllConverter
 
             // Assumes at least one selected item whose Tag is a ConversionItem when enable is
             // true.
-            ConversionItem       lvItem =
+            ConversionItem       item =
                 (ConversionItem)fileList.SelectedItems[0].Tag;
-            TrackSet             set    = lvItem.TrackSet as TrackSet;
+            TrackSet             trackSet = item.TrackSet as TrackSet;
 
             // With no tracks the menu is hidden and left empty.
-            if (set.Tracks.Count == 0)
+            if (trackSet.Tracks.Count == 0)
             {
-                audioTrackMenu.Text = (string)GetNoAudioStreamsText();
+                audioTrackMenu.Text = GetNoAudioStreamsText();
                 audioTrackMenu.Visible = false;
                 return;
             }
 
-            audioTrackMenu.Text = (string)GetAudioStreamsText();
+            audioTrackMenu.Text = GetAudioStreamsText();
             audioTrackMenu.Visible = true;
 
             //build menu of audio tracks
-            foreach (TrackSet.BasicTrackInfo track in set.Tracks)
+            foreach (TrackSet.BasicTrackInfo track in trackSet.Tracks)
             {
                 audioTrackMenu.DropDownItems.Add(
                     track.Name, null, OnAudioTrackClick
                 ).Tag = track.InternalIndex;
             }
 
-            ConversionInfo       info   = (ConversionInfo) lvItem.Info;
+            ConversionInfo       info   = (ConversionInfo) item.Info;
 
             // Only the first selected track id is checked in the menu; an empty array leaves every
             // item unchecked.

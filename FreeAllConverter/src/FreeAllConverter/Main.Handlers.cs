@@ -152,7 +152,7 @@ namespace FreeAllConverter
 		{
 			FillPresetList((sender as ComboBox).SelectedIndex);
 			GetNameFormatForm().Extension = GetPresetExtension();
-			GetProvider().set(Defs.PN.LastCategoryIndex.ToString(), (object)(sender as ComboBox).SelectedIndex);
+			GetProvider().set(Defs.PN.LastCategoryIndex.ToString(), (sender as ComboBox).SelectedIndex);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -180,7 +180,7 @@ namespace FreeAllConverter
 			);
 			appExtender.DoAction(Defs.ACT.CheckButtonsState, null, null, null, null);
 			GetNameFormatForm().Extension = GetPresetExtension();
-			GetProvider().set(Defs.PN.LastPresetIndex.ToString(), (object)(sender as ComboBox).SelectedIndex);
+			GetProvider().set(Defs.PN.LastPresetIndex.ToString(), (sender as ComboBox).SelectedIndex);
 			// The settings and size are updated even with no preset selected. Only the description
 			// needs one.
 			if (SelectedPreset == null)
@@ -193,11 +193,11 @@ namespace FreeAllConverter
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void OnFileDrop(object sender, DragEventArgs e)
 		{
-			string[] array = (string[])e.Data.GetData(DataFormats.FileDrop);
+			string[] fileNames = (string[])e.Data.GetData(DataFormats.FileDrop);
 			// A drop that carries no file list adds nothing but still refreshes the view.
-			for (int index = 0; array != null && index < array.Length; index++)
+			for (int index = 0; fileNames != null && index < fileNames.Length; index++)
 			{
-				string fileName = array[index];
+				string fileName = fileNames[index];
 				// Each file is caught separately, so one bad file does not stop the rest of the
 				// drop.
 				try
@@ -236,32 +236,19 @@ namespace FreeAllConverter
 				fileList.EndUpdate();
 				return;
 			}
-			IEnumerator enumerator = fileList.SelectedIndices.GetEnumerator();
-			try
+			foreach (int index in fileList.SelectedIndices)
 			{
-				while (enumerator.MoveNext())
-				{
-					int index = (int)enumerator.Current;
-					// Each selected row swaps places with the row above it, so every selected
-					// entry moves up by one. The selection and focus follow it to its new
-					// position.
-					ListViewItem movedItem = fileList.Items[index].Clone() as ListViewItem;
-					fileList.Items[index] = fileList.Items[index - 1].Clone() as ListViewItem;
-					fileList.Items[index - 1] = movedItem;
-					fileList.Focus();
-					fileList.Items[index].Selected = false;
-					fileList.Items[index - 1].Focused = true;
-					fileList.Items[index - 1].Selected = true;
-					fileList.Items[index - 1].EnsureVisible();
-				}
-			}
-			finally
-			{
-				IDisposable disposable = enumerator as IDisposable;
-				if (disposable != null)
-				{
-					disposable.Dispose();
-				}
+				// Each selected row swaps places with the row above it, so every selected
+				// entry moves up by one. The selection and focus follow it to its new
+				// position.
+				ListViewItem movedItem = fileList.Items[index].Clone() as ListViewItem;
+				fileList.Items[index] = fileList.Items[index - 1].Clone() as ListViewItem;
+				fileList.Items[index - 1] = movedItem;
+				fileList.Focus();
+				fileList.Items[index].Selected = false;
+				fileList.Items[index - 1].Focused = true;
+				fileList.Items[index - 1].Selected = true;
+				fileList.Items[index - 1].EnsureVisible();
 			}
 			fileList.EndUpdate();
 		}

@@ -321,7 +321,7 @@ namespace FreeAllConverter
 			return ((ListView.ListViewItemCollection)items).IndexOf((ListViewItem)item);
 		}
 
-		internal static object GetPlayText()
+		internal static string GetPlayText()
 		{
 			return CommonData.Play;
 		}
@@ -523,12 +523,12 @@ namespace FreeAllConverter
 			((ToolStripItem)item).Enabled = enabled;
 		}
 
-		internal static object GetStopText()
+		internal static string GetStopText()
 		{
 			return CommonData.Stop;
 		}
 
-		internal static object GetOpenInExternalPlayerText()
+		internal static string GetOpenInExternalPlayerText()
 		{
 			return CommonData.OpenInExternalPlayer;
 		}
@@ -546,7 +546,7 @@ namespace FreeAllConverter
 			((ToolStripItemCollection)items).Clear();
 		}
 
-		internal static object GetAudioStreamsText()
+		internal static string GetAudioStreamsText()
 		{
 			return CommonData.AudioStreams;
 		}
@@ -576,7 +576,7 @@ namespace FreeAllConverter
 			return ((System.Windows.Forms.Layout.ArrangedElementCollection)elements).Count;
 		}
 
-		internal static object GetNoAudioStreamsText()
+		internal static string GetNoAudioStreamsText()
 		{
 			return CommonData.NoAudioStreams;
 		}

@@ -37,11 +37,11 @@ namespace FreeAllConverter
         {
           var itemName = itemList[i];
 
-          foreach (var item in fileListMenu.Items)
+          foreach (ToolStripItem item in fileListMenu.Items)
           {
-            if (((ToolStripItem) item).Name == itemName)
+            if (item.Name == itemName)
             {
-              ((ToolStripItem) item).Visible = false;
+              item.Visible = false;
             }
           }
         }
@@ -116,10 +116,9 @@ namespace FreeAllConverter
       }
       appExtender.DoAction(Defs.ACT.SaveState, null, null, null, null);
       CheckOutputFolder();
-      foreach (ListViewItem t in fileList.Items)
+      foreach (ListViewItem item in fileList.Items)
       {
-        var task = t.Tag as ConversionItem;
-        DeleteTemporaryArtworks(task);
+        DeleteTemporaryArtworks(item.Tag as ConversionItem);
       }
       if (GetProvider() != null)
       {
@@ -137,17 +136,17 @@ namespace FreeAllConverter
 
     private IList<Control> GetRelocatableControls()
     {
-      bool _relocatingControlsEnabled = true;
+      bool relocatingControlsEnabled = true;
 
       object value = appExtender.Get(Defs.PN.IsRelocatingControlsEnabled);
       if (value != null)
       {
-        _relocatingControlsEnabled = (bool)value;
+        relocatingControlsEnabled = (bool)value;
       }
 
       // The disabled case is checked on every call and returns a new empty list that is not
       // cached.
-      if (!_relocatingControlsEnabled)
+      if (!relocatingControlsEnabled)
       {
         return new List<Control>();
       }

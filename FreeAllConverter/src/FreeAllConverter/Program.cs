@@ -9,7 +9,7 @@ using FreeAllConverter.Properties;
 namespace FreeAllConverter {
     static class Program {
         public class MyApplication : WindowsFormsApplicationBase {
-            private object oSplash;
+            private Splash oSplash;
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public MyApplication() {
@@ -43,7 +43,7 @@ namespace FreeAllConverter {
                 this.MainForm = new Main();
                 // The splash is optional and is only passed on when it was created.
                 if (oSplash != null) {
-                    (this.MainForm as Main).SetSplash((Splash)this.oSplash);
+                    (this.MainForm as Main).SetSplash(this.oSplash);
                 }
             }
         }
