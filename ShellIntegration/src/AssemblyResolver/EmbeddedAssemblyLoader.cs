@@ -11,7 +11,7 @@ namespace AssemblyResolver
 {
     internal partial class EmbeddedAssemblyLoader
     {
-        private object assemblies;
+        private Hashtable assemblies;
         private static bool initialized;
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace AssemblyResolver
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EmbeddedAssemblyLoader()
         {
-            AppDomain domain = (AppDomain)GetCurrentDomain();
+            AppDomain domain = GetCurrentDomain();
             AddAssemblyResolve(domain, new ResolveEventHandler(OnAssemblyResolve));
         }
 
@@ -55,24 +55,24 @@ namespace AssemblyResolver
 
             // Requests are keyed by the short name, so any version or culture of a name is served
             // by the same cached assembly.
-            if (GetCachedValue(assemblies, GetShortName((string)TrimText(GetResolveName(args)))) == null)
+            if (GetCachedValue(assemblies, GetShortName(TrimText(GetResolveName(args)))) == null)
             {
                 try
                 {
                     SetUseMachineKeyStore(true);
                     MD5 md5 = new MD5CryptoServiceProvider();
 
-                    byte[] nameBytes = (byte[])GetEncodingBytes(GetUnicodeEncoding(),
-                        GetShortName((string)TrimText(GetResolveName(args))));
+                    byte[] nameBytes = GetEncodingBytes(GetUnicodeEncoding(),
+                        GetShortName(TrimText(GetResolveName(args))));
 
                     // The resource name is the prefix plus Base64 of the MD5 of the UTF-16 short
                     // name. MD5 gives 16 bytes, which is always 24 Base64 characters ending in
                     // "==".
-                    string filename = (string)ConcatStrings(Strings.Lookup.GetString(70),
-                        ToBase64(ComputeHash2(md5, nameBytes)));
+                    string resourceName = ConcatStrings(Strings.Lookup.GetString(70),
+                        ToBase64(ComputeHash(md5, nameBytes)));
 
-                    var stream = (Stream)GetManifestResourceStream(
-                        GetTypeFromHandle(typeof(EmbeddedAssemblyLoader).TypeHandle).Assembly, filename);
+                    var stream = GetManifestResourceStream(
+                        GetTypeFromHandle(typeof(EmbeddedAssemblyLoader).TypeHandle).Assembly, resourceName);
 
                     if (stream != null)
                     {
@@ -88,14 +88,14 @@ namespace AssemblyResolver
 
                             CloseReader(reader);
 
-                            var executingAssembly = (Assembly)LoadAssembly(fileBytes);
+                            var loadedAssembly = LoadAssembly(fileBytes);
                             // The cache key comes from the loaded assembly's own name, not the
                             // requested one. If they differ, the lookup below misses and null is
                             // returned. Hashtable.Add throws on a duplicate key; the empty catch
                             // discards that.
                             AddToCache(assemblies,
-                                GetShortName((string)TrimText(GetFullName(executingAssembly))),
-                                executingAssembly);
+                                GetShortName(TrimText(GetFullName(loadedAssembly))),
+                                loadedAssembly);
                         }
                         catch
                         {
@@ -107,18 +107,18 @@ namespace AssemblyResolver
                 }
             }
 
-            string fileName = "";
-            string myKey = "";
+            string requestedName = "";
+            string shortName = "";
             Assembly result = null;
             try
             {
-                fileName = (string)TrimText(GetResolveName(args));
-                myKey = GetShortName(fileName);
+                requestedName = TrimText(GetResolveName(args));
+                shortName = GetShortName(requestedName);
 
                 // Runs whether or not loading succeeded, so a failed load simply yields null.
-                if (GetCachedValue(assemblies, myKey) != null)
+                if (GetCachedValue(assemblies, shortName) != null)
                 {
-                    result = (Assembly)GetCachedValue(assemblies, myKey);
+                    result = (Assembly)GetCachedValue(assemblies, shortName);
                 }
             }
             catch
@@ -129,14 +129,14 @@ namespace AssemblyResolver
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string GetShortName(string sKey)
+        private string GetShortName(string name)
         {
-            string shortName = (string)TrimText(sKey);
+            string shortName = TrimText(name);
 
             int pos = IndexOfChar(shortName, ',');
 
             if (pos >= 0)
-                shortName = (string)Substring2(shortName, 0, pos);
+                shortName = Substring(shortName, 0, pos);
 
             return shortName;
         }
@@ -144,7 +144,7 @@ namespace AssemblyResolver
 
         // Wrappers for NoInlining calls
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetCurrentDomain()
+        internal static AppDomain GetCurrentDomain()
         {
             return AppDomain.CurrentDomain;
         }
@@ -162,21 +162,21 @@ namespace AssemblyResolver
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object TrimText(object name)
+        internal static string TrimText(object name)
         {
             return ((string)name).Trim();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetCachedValue(object dict, object dllname)
+        internal static object GetCachedValue(object dict, object name)
         {
-            return ((Hashtable)dict)[dllname];
+            return ((Hashtable)dict)[name];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetUseMachineKeyStore(bool val)
+        internal static void SetUseMachineKeyStore(bool value)
         {
-            RSACryptoServiceProvider.UseMachineKeyStore = val;
+            RSACryptoServiceProvider.UseMachineKeyStore = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -186,25 +186,25 @@ namespace AssemblyResolver
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetEncodingBytes(object enc, object dllname)
+        internal static byte[] GetEncodingBytes(object encoding, object name)
         {
-            return ((Encoding)enc).GetBytes((string)dllname);
+            return ((Encoding)encoding).GetBytes((string)name);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ComputeHash2(object md5, object fileBytes)
+        internal static object ComputeHash(object md5, object bytes)
         {
-            return ((HashAlgorithm)md5).ComputeHash((byte[])fileBytes);
+            return ((HashAlgorithm)md5).ComputeHash((byte[])bytes);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToBase64(object bytes)
+        internal static string ToBase64(object bytes)
         {
             return Convert.ToBase64String((byte[])bytes);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object first, object second)
+        internal static string ConcatStrings(object first, object second)
         {
             return string.Concat((string)first, (string)second);
         }
@@ -217,9 +217,9 @@ namespace AssemblyResolver
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetManifestResourceStream(object ass, object str)
+        internal static Stream GetManifestResourceStream(object assembly, object name)
         {
-            return ((Assembly) ass).GetManifestResourceStream((string)str);
+            return ((Assembly) assembly).GetManifestResourceStream((string)name);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -229,9 +229,9 @@ namespace AssemblyResolver
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStreamPosition(object stream, long val)
+        internal static void SetStreamPosition(object stream, long position)
         {
-            ((Stream)stream).Position = val;
+            ((Stream)stream).Position = position;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -253,21 +253,21 @@ namespace AssemblyResolver
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object LoadAssembly(object bytes)
+        internal static Assembly LoadAssembly(object bytes)
         {
             return Assembly.Load((byte[])bytes);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetFullName(object executingAssembly)
+        internal static object GetFullName(object assembly)
         {
-            return ((Assembly)executingAssembly).FullName;
+            return ((Assembly)assembly).FullName;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddToCache(object dict, object fullName, object executingAssembly)
+        internal static void AddToCache(object dict, object name, object assembly)
         {
-            ((Hashtable)dict).Add(fullName, executingAssembly);
+            ((Hashtable)dict).Add(name, assembly);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -277,7 +277,7 @@ namespace AssemblyResolver
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object Substring2(object text, int start, int length)
+        internal static string Substring(object text, int start, int length)
         {
             return ((string)text).Substring(start, length);
         }

@@ -10,12 +10,12 @@ namespace ShellIntegration
         /// <summary>
         /// Result codes returned by Run; 0 means every requested action succeeded.
         /// </summary>
-        const int ERR_LOGIC_ERROR = 110;
-        const int ERR_EXCEPTION = 120;
-        const int ERR_EXCEPTION2 = 130;
-        const int ERR_EXCEPTION3 = 140;
-        const int ERR_EXCEPTION4 = 150;
-        const int ERR_EXCEPTION5 = 160;
+        const int ERR_INVALID_ID = 110;
+        const int ERR_UNKNOWN_PRODUCT = 120;
+        const int ERR_INSTALL_FAILED = 130;
+        const int ERR_UNINSTALL_FAILED = 140;
+        const int ERR_NO_PRODUCT_ID = 150;
+        const int ERR_NO_ACTION = 160;
 
         /// <summary>
         /// Parses the switches, checks that a product ID was given and names a known product, then
@@ -37,29 +37,29 @@ namespace ShellIntegration
             // Get command line 
             valueId = "";
             // GetCommandLineArgs puts the executable path at index 0, so the loop starts at 1.
-            args = (string[])GetCommandLineArgs();
+            args = GetCommandLineArgs();
 
             for (int k = 1; k < args.Length; k++)
             {
                 // Switches are lowered, so they match in any case. The value after the ID switch
                 // is taken from the raw args and keeps its case.
-                string keyValue = (string)ToLowerText(args[k]);
+                string argument = ToLowerText(args[k]);
 
-                if (StringEquals(keyValue, Strings.Lookup.GetString(0)) ||
-                    StringEquals(keyValue, Strings.Lookup.GetString(8)))
+                if (StringEquals(argument, Strings.Lookup.GetString(0)) ||
+                    StringEquals(argument, Strings.Lookup.GetString(8)))
                 {
                     install = true;
                 }
-                else if (StringEquals(keyValue, Strings.Lookup.GetString(16)) ||
-                         StringEquals(keyValue, Strings.Lookup.GetString(24)))
+                else if (StringEquals(argument, Strings.Lookup.GetString(16)) ||
+                         StringEquals(argument, Strings.Lookup.GetString(24)))
                 {
                     uninstall = true;
                 }
-                else if (StringEquals(keyValue, Strings.Lookup.GetString(32)) ||
-                         StringEquals(keyValue, Strings.Lookup.GetString(44)))
+                else if (StringEquals(argument, Strings.Lookup.GetString(32)) ||
+                         StringEquals(argument, Strings.Lookup.GetString(44)))
                 {
                     // An ID switch given as the last argument has no value after it, so it is
-                    // ignored. If no other ID was given, the run returns ERR_EXCEPTION4.
+                    // ignored. If no other ID was given, the run returns ERR_NO_PRODUCT_ID.
                     if (k < args.Length - 1)
                     {
                         valueId = args[k + 1];
@@ -70,33 +70,33 @@ namespace ShellIntegration
             }
 
             if (IsNullOrEmptyText(valueId))
-                return ERR_EXCEPTION4;
+                return ERR_NO_PRODUCT_ID;
 
             if (!install && !uninstall)
-                return ERR_EXCEPTION5;
+                return ERR_NO_ACTION;
 
             // Load program ID
             Programs.ID id = Programs.ID.Unknown;
             try
             {
-                // A non-numeric or out-of-range value throws here and maps to ERR_LOGIC_ERROR.
+                // A non-numeric or out-of-range value throws here and maps to ERR_INVALID_ID.
                 int value = ParseId(valueId);
-                string name = (string)GetProgramName((Programs.ID)value);
+                string name = GetProgramName((Programs.ID)value);
 
-                // A number with no product name stays Unknown and yields ERR_EXCEPTION.
+                // A number with no product name stays Unknown and yields ERR_UNKNOWN_PRODUCT.
                 if (!IsNullOrEmptyText(name))
                     id = (Programs.ID)value;
             }
             catch (System.Exception)
             {
-                errorCode = ERR_LOGIC_ERROR;
+                errorCode = ERR_INVALID_ID;
             }
 
             if (errorCode != 0)
                 return errorCode;
 
             if (id == Programs.ID.Unknown)
-                return ERR_EXCEPTION;
+                return ERR_UNKNOWN_PRODUCT;
 
             // Both switches may be given. Install then runs first and uninstall second, and an
             // uninstall failure overwrites any install error code.
@@ -108,11 +108,11 @@ namespace ShellIntegration
                     bool ok = InstallMenu(menu);
 
                     if (!ok)
-                        errorCode = ERR_EXCEPTION2;
+                        errorCode = ERR_INSTALL_FAILED;
                 }
                 catch (System.Exception)
                 {
-                    errorCode = ERR_EXCEPTION2;
+                    errorCode = ERR_INSTALL_FAILED;
                 }
             }
 
@@ -124,11 +124,11 @@ namespace ShellIntegration
                     bool ok = UninstallMenu(menu);
 
                     if (!ok)
-                        errorCode = ERR_EXCEPTION3;
+                        errorCode = ERR_UNINSTALL_FAILED;
                 }
                 catch (System.Exception)
                 {
-                    errorCode = ERR_EXCEPTION3;
+                    errorCode = ERR_UNINSTALL_FAILED;
                 }
             }
 
@@ -156,15 +156,15 @@ namespace ShellIntegration
 
         // Wrappers for NoInlining calls
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetCommandLineArgs()
+        internal static string[] GetCommandLineArgs()
         {
             return Environment.GetCommandLineArgs();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToLowerText(object valueId)
+        internal static string ToLowerText(object text)
         {
-            return ((string)valueId).ToLower();
+            return ((string)text).ToLower();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -174,9 +174,9 @@ namespace ShellIntegration
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool IsNullOrEmptyText(object valueId)
+        internal static bool IsNullOrEmptyText(object text)
         {
-            return string.IsNullOrEmpty((string)valueId);
+            return string.IsNullOrEmpty((string)text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -186,7 +186,7 @@ namespace ShellIntegration
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetProgramName(Programs.ID id)
+        internal static string GetProgramName(Programs.ID id)
         {
             return Programs.GetHumanName(id);
         }
