@@ -24,8 +24,8 @@ namespace PrerequisiteCheck
         const string ATIURL = "http://www2.ati.com/drivers/12-6_vista_win7_32-64_xcode.exe";
         const string FREECODECPACKURL = "http://www.codecs.example/r/FreeCodecPack.html";
 
-        EGpuTranscoder m_tr;
-        SystemHelper.ETranscoderAvailability m_nGPUChecked;
+        EGpuTranscoder m_transcoder;
+        SystemHelper.ETranscoderAvailability m_gpuStatus;
         int m_nCounter = 0;
         int m_nOldHeight;
 
@@ -71,22 +71,22 @@ namespace PrerequisiteCheck
         /// </summary>
         private bool RunPrerequisiteCheck()
         {
-            m_tr = EGpuTranscoder.kGpu_None;
-            m_nGPUChecked = SystemHelper.GetTranscoderAvailability(EGpuTranscoder.kGpu_CUDA);
+            m_transcoder = EGpuTranscoder.kGpu_None;
+            m_gpuStatus = SystemHelper.GetTranscoderAvailability(EGpuTranscoder.kGpu_CUDA);
             // The kGpu_CUDA probe runs first. Only kNoGPUsFound, kUnsupported or kUnknown fall
             // through to the kGpu_ATI probe. Any other result, including a missing driver, keeps
             // the kGpu_CUDA path.
-            if (SystemHelper.ETranscoderAvailability.kNoGPUsFound == m_nGPUChecked
-                || SystemHelper.ETranscoderAvailability.kUnsupported == m_nGPUChecked
-                || SystemHelper.ETranscoderAvailability.kUnknown == m_nGPUChecked)
+            if (SystemHelper.ETranscoderAvailability.kNoGPUsFound == m_gpuStatus
+                || SystemHelper.ETranscoderAvailability.kUnsupported == m_gpuStatus
+                || SystemHelper.ETranscoderAvailability.kUnknown == m_gpuStatus)
             {
-                m_nGPUChecked = SystemHelper.GetTranscoderAvailability(EGpuTranscoder.kGpu_ATI);
-                // m_tr stays kGpu_None when the kGpu_ATI probe also returns kUnsupported or
+                m_gpuStatus = SystemHelper.GetTranscoderAvailability(EGpuTranscoder.kGpu_ATI);
+                // m_transcoder stays kGpu_None when the kGpu_ATI probe also returns kUnsupported or
                 // kUnknown, and then no driver link is added.
-                if (SystemHelper.ETranscoderAvailability.kUnsupported != m_nGPUChecked
-                    && SystemHelper.ETranscoderAvailability.kUnknown != m_nGPUChecked)
+                if (SystemHelper.ETranscoderAvailability.kUnsupported != m_gpuStatus
+                    && SystemHelper.ETranscoderAvailability.kUnknown != m_gpuStatus)
                 {
-                    m_tr = EGpuTranscoder.kGpu_ATI;
+                    m_transcoder = EGpuTranscoder.kGpu_ATI;
                     // The link spans the first characters of the label, one per URL character, and
                     // carries the URL as LinkData. The click handlers pass that LinkData to
                     // Process.Start.
@@ -95,20 +95,20 @@ namespace PrerequisiteCheck
             }
             else
             {
-                m_tr = EGpuTranscoder.kGpu_CUDA;
+                m_transcoder = EGpuTranscoder.kGpu_CUDA;
                 linkLabelDrivers.Links.Add(0, NVIDIAURL.Length, NVIDIAURL);
             }
 
-            // The result of the probe that was used is rendered and kept in m_nGPUChecked, which
+            // The result of the probe that was used is rendered and kept in m_gpuStatus, which
             // the status timer compares against.
-            StopChecking(m_nGPUChecked);
-            return SystemHelper.ETranscoderAvailability.kReady == m_nGPUChecked;
+            ShowStatus(m_gpuStatus);
+            return SystemHelper.ETranscoderAvailability.kReady == m_gpuStatus;
         }
 
-        private string GetCase1StatusString()
+        private string GetGpuSupportedText()
         {
             return string.Format(StringResources.GpuAccelerationIsSupported_template, 
-                ((EGpuTranscoder.kGpu_ATI == m_tr) ? StringResources.AMD : StringResources.NVIDIA));
+                ((EGpuTranscoder.kGpu_ATI == m_transcoder) ? StringResources.AMD : StringResources.NVIDIA));
         }
 
         private void AdjustPosAccordingToGpuStatus(Label oLastLabel)
@@ -133,14 +133,14 @@ namespace PrerequisiteCheck
         /// Each status branch sets the text, icon and visibility of every row it uses and ends by
         /// resizing to its last visible row. The branch must run again whenever the status changes.
         /// </summary>
-        private void StopChecking(SystemHelper.ETranscoderAvailability nError)
+        private void ShowStatus(SystemHelper.ETranscoderAvailability status)
         {
             Text = StringResources.GpuPrerequisiteCheck;
             labelTitle.Text = StringResources.PrerequisiteCheck;
 
-            if (SystemHelper.ETranscoderAvailability.kNoGPUsFound == nError
-                || SystemHelper.ETranscoderAvailability.kUnsupported == nError
-                || SystemHelper.ETranscoderAvailability.kUnknown == nError)
+            if (SystemHelper.ETranscoderAvailability.kNoGPUsFound == status
+                || SystemHelper.ETranscoderAvailability.kUnsupported == status
+                || SystemHelper.ETranscoderAvailability.kUnknown == status)
             {
                 int nOffset = 0;
                 // Above 96 dpi the message is split onto two lines, so the icon needs a different
@@ -174,15 +174,15 @@ namespace PrerequisiteCheck
                 return;
             }
 
-            if (SystemHelper.ETranscoderAvailability.kNoDriverFound == nError)
+            if (SystemHelper.ETranscoderAvailability.kNoDriverFound == status)
             {
                 // AutoSize is set before the text so that labelGpu's size follows the new string.
                 labelGpu.AutoSize = true;
-                labelGpu.Text = GetCase1StatusString();
+                labelGpu.Text = GetGpuSupportedText();
                 pictureBoxGpu.Image = PrerequisiteCheck.Properties.Resources.Ok;
 
                 labelDrivers.Text = string.Format(StringResources.DriversNotUpToDate_template, 
-                    (EGpuTranscoder.kGpu_ATI == m_tr) ? StringResources.AMD : StringResources.NVIDIA);
+                    (EGpuTranscoder.kGpu_ATI == m_transcoder) ? StringResources.AMD : StringResources.NVIDIA);
                 labelDrivers.Visible = true;
                 linkLabelDrivers.Visible = true;
                 pictureBoxDrivers.Image = PrerequisiteCheck.Properties.Resources.Warning;
@@ -200,14 +200,14 @@ namespace PrerequisiteCheck
                 return;
             }
 
-            if (SystemHelper.ETranscoderAvailability.kNoAmdCodecs == nError)
+            if (SystemHelper.ETranscoderAvailability.kNoAmdCodecs == status)
             {
                 labelGpu.AutoSize = true;
-                labelGpu.Text = GetCase1StatusString();
+                labelGpu.Text = GetGpuSupportedText();
                 pictureBoxGpu.Image = PrerequisiteCheck.Properties.Resources.Ok;
 
                 labelDrivers.Text = string.Format(StringResources.DriversUpToDate_template, 
-                    (EGpuTranscoder.kGpu_ATI == m_tr) ? StringResources.AMD : StringResources.NVIDIA);
+                    (EGpuTranscoder.kGpu_ATI == m_transcoder) ? StringResources.AMD : StringResources.NVIDIA);
                 labelDrivers.Visible = true;
                 linkLabelDrivers.Visible = false;
                 pictureBoxDrivers.Image = PrerequisiteCheck.Properties.Resources.Ok;
@@ -230,15 +230,15 @@ namespace PrerequisiteCheck
                 return;
             }
 
-            if (SystemHelper.ETranscoderAvailability.kNoKLite == nError
-                || SystemHelper.ETranscoderAvailability.kNoKLite32 == nError)
+            if (SystemHelper.ETranscoderAvailability.kNoKLite == status
+                || SystemHelper.ETranscoderAvailability.kNoKLite32 == status)
             {
                 labelGpu.AutoSize = true;
-                labelGpu.Text = GetCase1StatusString();
+                labelGpu.Text = GetGpuSupportedText();
                 pictureBoxGpu.Image = PrerequisiteCheck.Properties.Resources.Ok;
 
                 labelDrivers.Text = string.Format(StringResources.DriversUpToDate_template, 
-                    (EGpuTranscoder.kGpu_ATI == m_tr) ? StringResources.AMD : StringResources.NVIDIA);
+                    (EGpuTranscoder.kGpu_ATI == m_transcoder) ? StringResources.AMD : StringResources.NVIDIA);
                 labelDrivers.Visible = true;
                 linkLabelDrivers.Visible = false;
                 pictureBoxDrivers.Image = PrerequisiteCheck.Properties.Resources.Ok;
@@ -258,7 +258,7 @@ namespace PrerequisiteCheck
 
                 // The extra note is placed directly under the second codec pack label. It shows
                 // only for kNoKLite32.
-                if (SystemHelper.ETranscoderAvailability.kNoKLite32 == nError)
+                if (SystemHelper.ETranscoderAvailability.kNoKLite32 == status)
                 {
                     labelKLiteNote.Visible = true;
                     labelKLiteNote.Text = StringResources.KLite64Note;
@@ -277,13 +277,13 @@ namespace PrerequisiteCheck
             }
 
             // Any status not handled above leaves the dialog exactly as it was.
-            if (SystemHelper.ETranscoderAvailability.kReady != nError)
+            if (SystemHelper.ETranscoderAvailability.kReady != status)
                 return;
 
-            bool bAti = (EGpuTranscoder.kGpu_ATI == m_tr);
+            bool bAti = (EGpuTranscoder.kGpu_ATI == m_transcoder);
 
             labelGpu.AutoSize = true;
-            labelGpu.Text = GetCase1StatusString();
+            labelGpu.Text = GetGpuSupportedText();
             pictureBoxGpu.Image = PrerequisiteCheck.Properties.Resources.Ok;
 
             labelDrivers.Text = string.Format(StringResources.DriversUpToDate_template, 
@@ -322,20 +322,20 @@ namespace PrerequisiteCheck
         private void OnStatusTimerTick(object sender, EventArgs e)
         {
             ++m_nCounter;
-            // m_tr is used here, so a kGpu_None result from the first check is polled with that
+            // m_transcoder is used here, so a kGpu_None result from the first check is polled with that
             // value.
-            SystemHelper.ETranscoderAvailability nCurrentStatus = SystemHelper.GetTranscoderAvailability(m_tr);
-            if (nCurrentStatus == m_nGPUChecked)
+            SystemHelper.ETranscoderAvailability nCurrentStatus = SystemHelper.GetTranscoderAvailability(m_transcoder);
+            if (nCurrentStatus == m_gpuStatus)
                 return;
 
             // The timer stops before redrawing, so a change is rendered only once. A later link
             // click starts it again.
             m_StatusTimer.Stop();
             m_nCounter = 0;
-            StopChecking(nCurrentStatus);
-            // m_nGPUChecked is updated after rendering, so later ticks compare against the status
+            ShowStatus(nCurrentStatus);
+            // m_gpuStatus is updated after rendering, so later ticks compare against the status
             // now on screen.
-            m_nGPUChecked = nCurrentStatus;
+            m_gpuStatus = nCurrentStatus;
         }
 
         private void buttonClose_Click(object sender, EventArgs e)
