@@ -77,7 +77,7 @@ namespace Launcher
             {
                 // A missing resource or a bad image lands in the empty catch below, so startup
                 // continues without a splash and splash stays null.
-                splash = Splash.ShowSplash(programName, new Bitmap((Stream)GetManifestResourceStream2(GetTypeFromHandle(typeof(CommonData).TypeHandle).Assembly, SplashResources.ResourceReader.GetString(10240))));
+                splash = Splash.ShowSplash(programName, new Bitmap((Stream)GetManifestResourceStream(GetTypeFromHandle(typeof(CommonData).TypeHandle).Assembly, SplashResources.ResourceReader.GetString(10240))));
                 SetSplashScreen(application, splash);
             }
             catch
@@ -182,7 +182,7 @@ namespace Launcher
             return Type.GetTypeFromHandle(handle);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static Object GetManifestResourceStream2(Object assembly, Object name)
+        internal static Object GetManifestResourceStream(Object assembly, Object name)
         {   
             return ((Assembly)assembly).GetManifestResourceStream((String)name);
         }

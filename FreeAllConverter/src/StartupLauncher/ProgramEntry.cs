@@ -22,7 +22,7 @@ namespace StartupLauncher {
             try {
                 // A missing resource or a splash failure must not stop startup; the empty catch
                 // lets the program continue with splash still null.
-                splash = DVDVideoSoft.Utils.Splash.ShowSplash(programName, new System.Drawing.Bitmap((System.IO.Stream)GetManifestResourceStream2(GetTypeFromHandle(typeof(DVDVideoSoft.Resources.CommonData).TypeHandle).Assembly, Resources2.ResourceIds.GetString(10478))));
+                splash = DVDVideoSoft.Utils.Splash.ShowSplash(programName, new System.Drawing.Bitmap((System.IO.Stream)GetManifestResourceStream(GetTypeFromHandle(typeof(DVDVideoSoft.Resources.CommonData).TypeHandle).Assembly, Resources2.ResourceIds.GetString(10478))));
                 // The single-instance application keeps the splash so OnCreateMainForm can hand it
                 // to the main form if that path is taken.
                 SetSingleInstanceSplash(app, splash);
@@ -111,7 +111,7 @@ namespace StartupLauncher {
             return System.Type.GetTypeFromHandle(handle);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetManifestResourceStream2(object assembly, object name) {
+        internal static object GetManifestResourceStream(object assembly, object name) {
             return ((System.Reflection.Assembly)assembly).GetManifestResourceStream((string)name);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
