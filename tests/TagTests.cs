@@ -46,7 +46,7 @@ namespace Tests
                 string dir = Path.Combine(App.Media, "tags-" + Guid.NewGuid().ToString("N"));
                 ((PropsProvider)Ui.Call(main, "GetProvider")).set(Defs.PN.OutputFolder.ToString(), dir);
                 Ui.AnswerModal(() => Ui.Field<Button>(main, "editTagsButton").PerformClick(), "OK",
-                    form => ((TextBox)Ui.Field<TextBox>(form, "title")).Text = "Edited");
+                    form => Ui.Field<TextBox>(form, "title").Text = "Edited");
                 Assert.Equal("Edited", Info(main, 0).Title);
                 Assert.Equal("Band", Info(main, 0).Artist);
 

@@ -99,7 +99,7 @@ namespace FreeAllConverter
             if (duration == -1)
                 durationText = "N/A";
             else
-                durationText = new TimeSpan((long)(duration * Math.Pow(10, 7))).ToString().Substring(0, 8);
+                durationText = new TimeSpan((long)(duration * TimeSpan.TicksPerSecond)).ToString().Substring(0, 8);
 
             if (Log.IsInfoEnabled)
             {

@@ -167,11 +167,11 @@ namespace FreeAllConverter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnAccelerationChanged(object sender, EventArgs<int> e)
+        private void OnConversionStarted(object sender, EventArgs<int> e)
         {
             if (InvokeRequired)
             {
-                Invoke((EventHandler<EventArgs<int>>) OnAccelerationChanged, sender, e);
+                Invoke((EventHandler<EventArgs<int>>) OnConversionStarted, sender, e);
                 return;
             }
 

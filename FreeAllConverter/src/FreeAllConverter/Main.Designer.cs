@@ -197,7 +197,7 @@ namespace FreeAllConverter
 			categoryComboBox.FormattingEnabled = true;
 			categoryComboBox.Name = Resources2.ResourceIds.GetString(8240);
 			categoryComboBox.Tag = "";
-			categoryComboBox.SelectionChangeCommitted += new EventHandler(RefreshLayoutState);
+			categoryComboBox.SelectionChangeCommitted += new EventHandler(OnCategoryCommitted);
 			resources.ApplyResources(captionLabel, Resources2.ResourceIds.GetString(8270));
 			captionLabel.BackColor = Color.Transparent;
 			captionLabel.Name = Resources2.ResourceIds.GetString(8300);

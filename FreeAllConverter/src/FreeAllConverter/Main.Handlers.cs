@@ -156,7 +156,7 @@ namespace FreeAllConverter
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void RefreshLayoutState(object sender, EventArgs e)
+		private void OnCategoryCommitted(object sender, EventArgs e)
 		{
 			if (DvsMain.Log.IsTraceEnabled)
 			{

@@ -194,7 +194,7 @@ namespace FreeAllConverter
         avConverter.Init(Helpers.GetPk(), false);
         avConverter.SetTempPath(this.getOutputFolder());
 
-        avConverter.ConversionStarted += new EventHandler<EventArgs<int>>(OnAccelerationChanged);
+        avConverter.ConversionStarted += new EventHandler<EventArgs<int>>(OnConversionStarted);
         avConverter.BeforeConvert += new EventHandler(OnBeforeConvert);
         avConverter.Complete += new EventHandler<RunWorkerCompletedEventArgs>(OnWorkerCompleted);
         avConverter.ItemProcessed += new EventHandler<ItemProcessedEventArgs>(OnItemProcessed);
@@ -260,7 +260,7 @@ namespace FreeAllConverter
         mediaTagsWriter = new MediaTagsWriter();
         if (mediaTagsWriter != null)
         {
-          mediaTagsWriter.Init(pendingFolder);
+          mediaTagsWriter.Init(tagsWriterFolder);
         }
       }
       if (null == mediaTagsWriter)

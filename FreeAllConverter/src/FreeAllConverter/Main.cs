@@ -27,7 +27,7 @@ namespace FreeAllConverter
         private bool isConfigured;
         private object iTunesInstalledCache;
 
-        private string pendingFolder;
+        private string tagsWriterFolder;
         private ResourceManager stringResources;
         private ResourceManager resourceManager = new ResourceManager("FreeAllConverter.Resources.LocalizedStrings", typeof(DVDVideoSoft.Resources.CommonData).Assembly);
 
@@ -175,7 +175,7 @@ namespace FreeAllConverter
                 Log.Debug("InitValue - base.InitValue(configurationRequired): " + exception);
                 throw exception;
             }
-            pendingFolder = appRoamingPath;
+            tagsWriterFolder = appRoamingPath;
 
             // The icon is looked up by assembly name; a missing or non-icon resource yields null.
             Icon = FreeAllConverter.Properties.Resources.ResourceManager.GetObject(appAsmName) as Icon;
