@@ -79,15 +79,6 @@ namespace FreeAllConverter
 			return ((ICollection<ConversionItem>)items).Count;
 		}
 
-		/// <summary>
-		/// Pair with ResumeControlLayout, which applies layout changes that were held back while
-		/// suspended.
-		/// </summary>
-		internal static void SuspendControlLayout2(object control)
-		{
-			((Control)control).SuspendLayout();
-		}
-
 		internal static void ResumeControlLayout(object control)
 		{
 			((Control)control).ResumeLayout();

@@ -354,12 +354,6 @@ namespace FreeAllConverter
             ((Control)control).ResumeLayout(performLayout);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ResumeControlLayoutCopy(object control, bool performLayout)
-        {
-            ((Control)control).ResumeLayout(performLayout);
-        }
-
         /// <summary>
         /// Forces an immediate layout pass, for use after ResumeLayout(false).
         /// </summary>

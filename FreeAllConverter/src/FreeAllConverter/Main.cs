@@ -28,7 +28,6 @@ namespace FreeAllConverter
         private object iTunesInstalledCache;
 
         private string tagsWriterFolder;
-        private ResourceManager stringResources;
         private ResourceManager resourceManager = new ResourceManager("FreeAllConverter.Resources.LocalizedStrings", typeof(DVDVideoSoft.Resources.CommonData).Assembly);
 
         // Property manager constants
@@ -69,30 +68,30 @@ namespace FreeAllConverter
 
         System.ComponentModel.IContainer components;
         TextBox outputFolderBox;
-        Button browseButton;
-        Button addFolderButton;
+        Button openOutputFolderButton;
+        Button nameFormatButton;
         FolderBrowserDialog folderBrowserDialog;
         Button removeButton;
-        OpenFileDialog openFileDialog;
+        OpenFileDialog addFilesDialog;
         SkinListView fileList;
         ColumnHeader nameColumn;
-        ColumnHeader pathColumn;
-        Button startButton;
-        Button stopButton;
-        Button clearButton;
+        ColumnHeader durationColumn;
+        Button convertButton;
+        Button optionsButton;
+        Button editTagsButton;
         Button upButton;
-        Label statusLabel2;
-        Label statusLabel;
-        ContextMenuStrip itemsContextMenu;
+        Label topLine;
+        Label outputFolderLabel;
+        ContextMenuStrip fileListMenu;
         ToolStripMenuItem removeMenuItem;
-        ToolStripMenuItem openFilesMenuItem;
+        ToolStripMenuItem addFilesMenuItem;
         ToolStripMenuItem clearListMenuItem;
         ToolStripMenuItem editTagsMenuItem;
         ToolStripSeparator menuSeparatorOne;
         ToolStripSeparator menuSeparatorTwo;
         ToolStripMenuItem exportListMenuItem;
         SaveFileDialog saveDialog;
-        ToolStripMenuItem languageMenuItem;
+        ToolStripMenuItem openFolderMenuItem;
         OpenFileDialog openDialog;
         ToolStripSeparator menuSeparatorThree;
         ToolStripMenuItem audioTrackMenu;
@@ -103,28 +102,19 @@ namespace FreeAllConverter
         Button downButton;
         Timer closeTimer;
         Button browseOutputButton;
-        Label hintLabel;
-        Label infoLabel;
-        ToolStripMenuItem fileMenuItem;
-        ToolTip helpToolTip;
+        Label captionLabel;
+        Label bottomLine;
+        ToolStripMenuItem importMenuItem;
         Timer selectionTimer;
         ToolStripMenuItem playMenuItem;
         ToolStripSeparator menuSeparatorFour;
         ToolStripSeparator menuSeparator;
-        ToolStripMenuItem viewMenuItem;
-        ToolStripMenuItem toolsMenuItem;
-        ToolStripMenuItem helpMenuItem;
+        ToolStripMenuItem selectAllMenuItem;
+        ToolStripMenuItem extraMenuItem;
+        ToolStripMenuItem reportLogMenuItem;
         ToolStripSeparator menuSeparatorSix;
         ToolStripMenuItem programsMenuItem;
         TextBox presetDescriptionBox;
-
-        // Created by InitializeComponent under these names.
-        OpenFileDialog addFilesDialog;
-        ContextMenuStrip fileListMenu;
-        ToolStripMenuItem addFilesMenuItem, openFolderMenuItem, selectAllMenuItem, importMenuItem, reportLogMenuItem, extraMenuItem;
-        Button openOutputFolderButton, optionsButton, convertButton, editTagsButton, nameFormatButton;
-        Label topLine, captionLabel, bottomLine, outputFolderLabel;
-        ColumnHeader durationColumn;
 
         public Main()
         {
