@@ -161,7 +161,7 @@ namespace FreeAllConverter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnBeforeConvert(object o, EventArgs eventArgs)
+        private void OnBeforeConvert(object sender, EventArgs e)
         {
             appExtender.DoAction(Defs.ACT.BeforeConvert, this, null, null, null);
         }

@@ -19,8 +19,8 @@ namespace FreeAllConverter {
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public void SetSplash(Splash Splash) {
-                oSplash = Splash;
+            public void SetSplash(Splash splash) {
+                oSplash = splash;
             }
 
             #region InstanceProcessing and ProcessStartupNextInstance
